@@ -1,0 +1,32 @@
+namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn
+{
+    #region
+
+    using System.ServiceModel;
+    using Mustang.Acquisition.CommonData.Saturn.Acquisition;
+
+    #endregion
+
+    /// <summary>
+    /// Needs a session, so that pause and resume apply to that client's acquisition. A false return
+    /// means the request was not carried out.
+    /// </summary>
+    [ServiceContract(Name = "ISaturnPausableAcquisitionControl",
+                     Namespace = "http://analysis.example/acquisition/saturn",
+                     CallbackContract = typeof(ISaturnPausableAcquisitionNotify),
+                     SessionMode = SessionMode.Required)]
+    public interface ISaturnPausableAcquisitionControl : ISaturnAcquisitionControl
+    {
+        #region Methods
+
+        [OperationContract]
+        [FaultContract(typeof(AcquisitionFault))]
+        bool TryPauseAcquisition();
+
+        [OperationContract]
+        [FaultContract(typeof(AcquisitionFault))]
+        bool TryResumeAcquisition();
+
+        #endregion
+    }
+}

@@ -1,0 +1,70 @@
+using System;
+using System.Diagnostics.CodeAnalysis;
+using System.Linq;
+
+namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Imaging
+{
+    /// <summary>
+    /// Equality compares buffers element by element, so two items with separate arrays of equal
+    /// content are equal.
+    /// </summary>
+    public struct ImagingBufferItem : IEquatable<ImagingBufferItem>
+    {
+        public ImagingBufferItem(ImagingBufferType bufferType, byte[] buffer)
+        {
+            this.Buffer = buffer;
+            this.ImagingBufferType = bufferType;
+        }
+
+        public byte[] Buffer { get; }
+        public ImagingBufferType ImagingBufferType { get; }
+
+        public bool Equals(ImagingBufferItem other)
+        {
+            // When this buffer is null, the item is equal only to another item whose buffer is
+            // also null and whose buffer type is the same.
+            if (this.Buffer != null)
+            {
+
+                return other.Buffer != null &&
+                    this.Buffer.SequenceEqual(other.Buffer) &&
+                    this.ImagingBufferType == other.ImagingBufferType;
+            }
+            else
+            {
+                return this.Buffer == other.Buffer &&
+                       this.ImagingBufferType == other.ImagingBufferType;
+            }
+        }
+
+        public override bool Equals(object obj)
+        {
+            if (obj is ImagingBufferItem)
+            {
+                return this.Equals((ImagingBufferItem)obj);
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// The hash is not derived from the contents of the buffer, so equal items are not
+        /// guaranteed to get equal hashes. This matters for use as a dictionary or set key.
+        /// </summary>
+        public override int GetHashCode()
+        {
+            return base.GetHashCode();
+        }
+
+        public static bool operator ==(ImagingBufferItem b1, ImagingBufferItem b2)
+        {
+            return b1.Equals(b2);
+        }
+
+        public static bool operator !=(ImagingBufferItem b1, ImagingBufferItem b2)
+        {
+            return !b1.Equals(b2);
+        }
+    }
+
+}

@@ -1,0 +1,199 @@
+using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.BeamControl;
+using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.Logging;
+using NORVOLOR.Mustang.Acquisition.Interfaces.Management.Scan;
+using NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.BeamControl;
+using NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Common;
+using System;
+using System.Windows;
+using log4net;
+using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.Acquisition;
+
+namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.OemSimulator
+{
+    /// <summary>
+    /// Acts as both the control channel and the callback target, so notifications from the
+    /// simulator arrive through the explicit IOemSimulatorNotify members below.
+    /// </summary>
+    public sealed class OemSimulatorControlClient : SaturnControlClientBase<IOemSimulatorNotify, IOemSimulatorControl>, IOemSimulatorNotify
+    {
+        #region Fields
+
+        private static readonly ILog LocalLog = LogManager.GetLogger(typeof(OemSimulatorControlClient));
+        /// <summary>
+        /// Largest message accepted, 2 MiB = 2097152 bytes; scan object collections bigger than
+        /// this are rejected by the binding.
+        /// </summary>
+        private const int MAX_MESSAGE_SIZE = 2 * 1024 * 1024;
+        /// <summary>
+        /// Buffer pool limit of 20 MiB, enough for ten messages at the maximum size.
+        /// </summary>
+        private const int MAX_BUFFER_POOL_SIZE = 20 * 1024 * 1024;
+        #endregion Fields
+
+        internal OemSimulatorControlClient(Uri address)
+            : base(address, MAX_MESSAGE_SIZE, MAX_BUFFER_POOL_SIZE)
+        {
+        }
+
+        protected override ILog Log
+        {
+            get { return LocalLog; }
+        }
+
+        public void SetupScan(IScanObjectCollection scanObjectCollection, int numberOfScanFrames, Size pixelSize)
+        {
+            this.Channel.SetupScan(scanObjectCollection, numberOfScanFrames, pixelSize);
+        }
+
+        public void StartScan(bool pauseAtEndOfEachFrame)
+        {
+            this.Channel.StartScan(pauseAtEndOfEachFrame);
+        }
+
+        public void StopScan(ScanStopMode scanStopMode)
+        {
+            this.Channel.StopScan(scanStopMode);
+        }
+
+        public bool TryPause(PauseResumeReason pauseResumeReason)
+        {
+            return this.Channel.TryPause(pauseResumeReason);
+        }
+
+        public bool TryResume(PauseResumeReason pauseResumeReason)
+        {
+            return this.Channel.TryResume(pauseResumeReason);
+        }
+
+        #region IOemSimulatorNotify Members
+
+        /// <summary>
+        /// Each notification is wrapped so that an exception thrown by a subscriber is handled by
+        /// LoggingHelpers and does not go back to the service.
+        /// </summary>
+        void IOemSimulatorNotify.BeamPositioned(BeamLocation position)
+        {
+            LoggingHelpers.WrappedAction(() =>
+            {
+                // The null check and the invocation read the field twice, so a handler removed on
+                // another thread in between can cause a NullReferenceException.
+                if (this.BeamPositioned != null)
+                {
+                    this.BeamPositioned(this, new BeamLocationEventArgs(position));
+                }
+            }, false);
+        }
+
+        void IOemSimulatorNotify.Finished(ScanResult scanResult)
+        {
+            LoggingHelpers.WrappedAction(() =>
+            {
+                if (this.Finished != null)
+                {
+                    this.Finished(this, new ScanResultEventArgs(scanResult));
+                }
+            }, false);
+        }
+
+        void IOemSimulatorNotify.FrameComplete(int framesScanned)
+        {
+            LoggingHelpers.WrappedAction(() =>
+            {
+                if (this.FrameComplete != null)
+                {
+                    this.FrameComplete(this, new FrameCountEventArgs(framesScanned));
+                }
+            }, false);
+        }
+
+        void IOemSimulatorNotify.FrameStarted(int frameNumber)
+        {
+            LoggingHelpers.WrappedAction(() =>
+            {
+                if (this.FrameStarted != null)
+                {
+                    this.FrameStarted(this, new FrameCountEventArgs(frameNumber));
+                }
+            }, false);
+        }
+
+        void IOemSimulatorNotify.Paused()
+        {
+            LoggingHelpers.WrappedAction(() =>
+            {
+                if (this.Paused != null)
+                {
+                    this.Paused(this, EventArgs.Empty);
+                }
+            }, false);
+        }
+
+        void IOemSimulatorNotify.PausedAtEndOfFrame(int frameNumber)
+        {
+            LoggingHelpers.WrappedAction(() =>
+            {
+                if (this.PausedAtEndOfFrame != null)
+                {
+                    this.PausedAtEndOfFrame(this, new FrameCountEventArgs(frameNumber));
+                }
+            }, false);
+        }
+
+        void IOemSimulatorNotify.Pausing()
+        {
+            LoggingHelpers.WrappedAction(() =>
+            {
+                if (this.Pausing != null)
+                {
+                    this.Pausing(this, EventArgs.Empty);
+                }
+            }, false);
+        }
+
+        void IOemSimulatorNotify.Resumed()
+        {
+            LoggingHelpers.WrappedAction(() =>
+            {
+                if (this.Resumed != null)
+                {
+                    this.Resumed(this, EventArgs.Empty);
+                }
+            }, false);
+        }
+
+        void IOemSimulatorNotify.Resuming()
+        {
+            LoggingHelpers.WrappedAction(() =>
+            {
+                if (this.Resuming != null)
+                {
+                    this.Resuming(this, EventArgs.Empty);
+                }
+            }, false);
+        }
+
+        void IOemSimulatorNotify.Started()
+        {
+            LoggingHelpers.WrappedAction(() =>
+            {
+                if (this.Started != null)
+                {
+                    this.Started(this, EventArgs.Empty);
+                }
+            }, false);
+        }
+
+        public event EventHandler<BeamLocationEventArgs> BeamPositioned;
+        public event EventHandler<ScanResultEventArgs> Finished;
+        public event EventHandler<FrameCountEventArgs> FrameComplete;
+        public event EventHandler<FrameCountEventArgs> FrameStarted;
+        public event EventHandler Paused;
+        public event EventHandler<FrameCountEventArgs> PausedAtEndOfFrame;
+        public event EventHandler Pausing;
+        public event EventHandler Resumed;
+        public event EventHandler Resuming;
+        public event EventHandler Started;
+
+        #endregion
+    }
+}
