@@ -1,0 +1,32 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using NORVOLOR.Mustang.Acquisition.StandIn.Core;
+
+namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Tests
+{
+    /// <summary>
+    /// The stand-in server, hosted in this process on a free loopback port for all tests. Clients
+    /// are not disposed: closing a duplex session waits out its timeout on Mono.
+    /// </summary>
+    public static class StandIn
+    {
+        private static readonly Lazy<StandInServer> Instance = new Lazy<StandInServer>(() =>
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var server = new StandInServer(port);
+            server.Start();
+            return server;
+        });
+
+        public static StandInServer Server => Instance.Value;
+
+        public static Uri AddressOf<TContract>() => Server.AddressOf<TContract>();
+
+        public static TNode Node<TNode>()
+            where TNode : Node => Server.Node<TNode>();
+    }
+}
