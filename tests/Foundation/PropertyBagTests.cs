@@ -19,6 +19,53 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Tests.Foundation
 
         private static IPropertyBag Bag => SharedClient.Value.PropertyBag;
 
+        private enum RootId
+        {
+            Name,
+            Counter,
+        }
+
+        private enum SettingsId
+        {
+            Gain,
+            Enabled,
+        }
+
+        [Fact]
+        public void ConnectsOnTheFirstCall()
+        {
+            var client = new PropertyBagControlClient(StandIn.AddressOf<IPropertyBagControl>());
+            Assert.False(client.IsConnected);
+            Assert.True(client.PropertyBag.Contains("Counter"));
+            Assert.True(client.IsConnected);
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task ReadsAndWritesByIdUnderARootPath()
+        {
+            Assert.Equal("Stand-in box", Bag.GetValue<RootId, string>(RootId.Name));
+            Bag.SetValue(RootId.Counter, 12);
+            Assert.Equal(12, Bag.GetValue<int>(RootId.Counter));
+
+            Bag.SetValue("Settings", SettingsId.Gain, 4.0);
+            Assert.Equal(4.0, Bag.GetValue<SettingsId, double>("Settings", SettingsId.Gain));
+            await Bag.SetValueAsync("Settings", SettingsId.Enabled, true);
+            Assert.True(Bag.GetValue<SettingsId, bool>("Settings", SettingsId.Enabled));
+        }
+
+        [Fact]
+        public void ServerDisconnectRaisesDisconnected()
+        {
+            var client = new PropertyBagControlClient(StandIn.AddressOf<IPropertyBagControl>());
+            var disconnected = false;
+            client.Disconnected += (sender, e) => disconnected = true;
+            client.PropertyBag.GetValue<string>("Name");
+
+            StandIn.Node<PropertyBagNode>().DisconnectSessions();
+
+            Assert.True(Wait.Until(() => disconnected));
+        }
+
         [Fact]
         public void ReadsValuesWithTheirTypesAndConvertsNumbers()
         {
@@ -89,6 +136,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Tests.Foundation
         public void DescribesObjectsWithCapabilities()
         {
             Assert.Contains(Bag.GetAvailableObjects(), i => i.FullPath == "Settings/Gain");
+            Assert.Equal(Bag.GetAvailableObjects().Count(), Bag.GetAvailableObjectsAndDescendants().Count());
             var gain = Bag.FindObjectInformation("Settings/Gain");
             Assert.Equal("dB", gain.Units);
             Assert.Equal(typeof(double), Type.GetType(gain.ObjectDataType));

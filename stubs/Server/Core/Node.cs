@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.PropertyBag.Protocol.WCF;
 using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.PropertyBag.WriteCollection;
+using NORVOLOR.Mustang.Acquisition.Interfaces.Saturn;
 
 namespace NORVOLOR.Mustang.Acquisition.StandIn.Core
 {
@@ -59,6 +60,18 @@ namespace NORVOLOR.Mustang.Acquisition.StandIn.Core
                 {
                     this.RemoveSession(session);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Tells every open session that the server drops it, and forgets them.
+        /// </summary>
+        public void DisconnectSessions()
+        {
+            this.Notify<ISaturnServerNotify>(session => session.Disconnected());
+            lock (this.sessions)
+            {
+                this.sessions.Clear();
             }
         }
 
