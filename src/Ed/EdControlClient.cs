@@ -21,7 +21,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed
     /// implementation.
     /// </summary>
     [CallbackBehavior(ConcurrencyMode = ConcurrencyMode.Multiple, UseSynchronizationContext = false)]
-    public sealed class EdControlClient : SaturnControlClientBase<IEdNotify, IEdControl> ,IEdNotify, ISaturnPausableAcquisitionNotify
+    public sealed class EdControlClient : SaturnControlClientBase<IEdNotify, IEdControl> ,IEdNotify, ISaturnPausableAcquisitionNotify, IEdDataNotify, ISaturnAcquisitionControlClient
     {
         /// <summary>
         /// Logger used by this type

@@ -8,8 +8,6 @@ using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.PropertyBag;
 using NORVOLOR.Mustang.Acquisition.Interfaces.Management.PropertyAccess;
 using NORVOLOR.Mustang.Common;
 
-using static System.FormattableString;
-
 namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed.Detector
 {
     /// <summary>
@@ -195,7 +193,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed.Detector
 
                 // Produces "serial.front.back.package", for example "S1.F2.B3.P4". It is formatted
                 // with the current culture.
-                return CurrentCulture($"{DetectorSerialNo}.{frontBoardId}.{backBoardId}.{PackageId}");
+                return string.Format(System.Globalization.CultureInfo.CurrentCulture, "{0}.{1}.{2}.{3}", DetectorSerialNo, frontBoardId, backBoardId, PackageId);
             }
         }
 

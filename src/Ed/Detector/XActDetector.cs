@@ -1,14 +1,10 @@
 using System;
 using log4net;
-using NORVOLOR.Mustang.Acquisition.Interfaces.Management.Command.Ed;
 using NORVOLOR.Mustang.Acquisition.Interfaces.Management.Ed;
-using NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Controllers.Management.Ed;
 using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.Ed;
-using NORVOLOR.Mustang.Acquisition.Interfaces.Management.PropertyBag;
 using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.PropertyBag;
 using System.Globalization;
 using NORVOLOR.Mustang.Acquisition.Interfaces.Management.PropertyAccess;
-using NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed.Properties.Command;
 
 namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed.Detector
 {

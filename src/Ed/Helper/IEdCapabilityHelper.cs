@@ -1,7 +1,6 @@
 using System;
 using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.Capabilities;
 using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.Ed;
-using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.FaultManagement;
 
 namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed.Helper
 {

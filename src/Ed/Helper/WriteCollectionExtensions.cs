@@ -1,4 +1,5 @@
 using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.PropertyBag;
+using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.PropertyBag.WriteCollection;
 
 namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed.Helper
 {
@@ -9,7 +10,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed.Helper
         /// are not written again. The current value must not be null, or Equals throws.
         /// </summary>
         public static void AddIfChanged<T>(
-           this WriteCollection.PropertyObjectCollection writeCollection, IPropertyBag propertyBag, PropertyPath propertyPath, T value)
+           this PropertyObjectCollection writeCollection, IPropertyBag propertyBag, PropertyPath propertyPath, T value)
         {
             if (propertyBag.GetValue<T>(propertyPath).Equals(value) == false)
             {

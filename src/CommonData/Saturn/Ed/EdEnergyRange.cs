@@ -8,5 +8,13 @@ namespace NORVOLOR.Mustang.Acquisition.CommonData.Saturn.Ed
     [DataContract(Namespace = "http://contracts.example/acquisition/saturn/ed")]
     public enum EdEnergyRange
     {
+        [EnumMember]
+        Range10keV,
+
+        [EnumMember]
+        Range20keV,
+
+        [EnumMember]
+        Range40keV,
     }
 }

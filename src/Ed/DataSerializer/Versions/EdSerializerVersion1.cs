@@ -65,8 +65,8 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed.DataSerializer.Versi
 
             var header = new SerializerDataHeader(
                 version: VERSION,
-                dataTypeId: 0,
-                dataLength: packedDataLength);
+                bufferType: 0,
+                bufferLength: packedDataLength);
 
             WriteData(header, writer);
 

@@ -1,0 +1,52 @@
+namespace NORVOLOR.Mustang.Acquisition.CommonData.Saturn.Ed.Detector.XMax
+{
+    /// <summary>
+    /// Properties of an X-Max detector; a name is the last part of its path under DetectorProperties.
+    /// </summary>
+    public enum XMaxPropertyId
+    {
+        BackBoardTemperature,
+        BackVoltage,
+        DetectorTemperature,
+        FirmwareRevision,
+        FrontBoardHardwareRevision,
+        FrontBoardP2V5Ref,
+        FrontBoardTemperature,
+        HVVoltage,
+        HardwareRevision,
+        MultiDetectorPositionInterlockType1InclusionMode,
+        N24V,
+        N24VUnregulated,
+        N5V,
+        P24V,
+        P24VUnregulated,
+        P5V,
+        P5VA,
+        PeltierCurrent,
+        PeltierVoltage,
+        PostResult,
+        PostResultExplanation,
+        PresetBackVoltage,
+        PresetDetectorTemperature,
+        PresetHVVoltage,
+        PresetPeltierVoltage,
+        PresetRing1Voltage,
+        PresetRingNVoltage,
+        PresetSubstrateVoltage,
+        ProcessorId,
+        ProcessorVersion,
+        Ring1Voltage,
+        RingNVoltage,
+        ShutdownFlags,
+        ShutdownReasons,
+        SlideActivity,
+        SlideCurrent,
+        SlideP11V,
+        SlideP24V,
+        SlideP2V5Ref,
+        SlideP5V,
+        SlidePositionState,
+        SlideStatistics,
+        SubstrateVoltage,
+    }
+}
