@@ -1,13 +1,11 @@
 using System;
 using System.ServiceModel;
 using log4net;
+using log4net.Util;
 using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.Acquisition;
 using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.Logging;
-using NORVOLOR.Mustang.Acquisition.Interfaces.Management;
 using NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Common;
-using NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Fsd.Protocol.WCF;
 using NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Imaging;
-using NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Imaging.AcqFactor.Protocol.WCF;
 
 namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Fsd;
 
@@ -17,7 +15,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Fsd;
 /// </summary>
 [CallbackBehavior(UseSynchronizationContext = false, ConcurrencyMode = ConcurrencyMode.Multiple)]
 public sealed class FsdControlClient : SaturnControlClientBase<IImagingNotify, IFsdControl>,
-                                       IImagingDataNotify, ISaturnAcquisitionControlClient
+                                       IImagingNotify, IImagingDataNotify, ISaturnAcquisitionControlClient
 {
     #region Public Constructors
 

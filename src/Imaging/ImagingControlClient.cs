@@ -16,7 +16,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Imaging
     /// </summary>
     [CallbackBehavior(ConcurrencyMode = ConcurrencyMode.Multiple, UseSynchronizationContext = false)]
     public sealed class ImagingControlClient : SaturnControlClientBase<IImagingNotify, IImagingControl>,
-        IImagingNotify, IImagingDataNotify
+        IImagingNotify, IImagingDataNotify, ISaturnAcquisitionControlClient
     {
         /// <summary>
         /// Log object

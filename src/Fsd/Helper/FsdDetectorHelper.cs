@@ -13,7 +13,6 @@ using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.PropertyBag;
 using NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Fsd;
 using NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.PropertyBag;
 using NORVOLOR.Mustang.Common;
-using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.Core;
 using System.Globalization;
 using log4net.Util;
 
@@ -476,6 +475,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Fsd.Helper
         }
 
         private void AssignAndWaitProperty<TPropertyType, T>(PropertyPath rootPath, TPropertyType propertyId, T value, int timeout_ms = 1000)
+            where TPropertyType : struct
         {
             if (rootPath == null)
             {

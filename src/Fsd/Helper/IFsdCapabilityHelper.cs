@@ -1,6 +1,5 @@
 using System;
 using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.Capabilities;
-using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.FaultManagement;
 
 namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Fsd.Helper
 {

@@ -28,15 +28,20 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Fsd.Helper
         /// </summary>
         ImmutableArray<int> AcquiredPixelValues { get; }
 
+        /// <summary>
+        /// Returns the number of acquisition inputs
+        /// </summary>
+        int NumberOfInputs { get; }
+
         bool IsServerAcquiring { get; }
 
         /// <summary>
-        /// Expects gainAndOffsets to hold one entry per detector input. Returns false when the
+        /// Expects inputGainAndOffsets to hold one entry per detector input. Returns false when the
         /// settings were not applied.
         /// </summary>
         bool SetupAcquisition(
-            double dwellMicroseconds,
-            InputGainAndOffset[] gainAndOffsets);
+            double dwell_us,
+            InputGainAndOffset[] inputGainAndOffsets);
 
         /// <summary>
         /// Throws if the server is already acquiring. When the acquisition finishes,

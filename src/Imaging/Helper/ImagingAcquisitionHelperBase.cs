@@ -1,3 +1,4 @@
+using log4net.Util;
 using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.Acquisition;
 using NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Common;
 using NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Imaging.DataSerializer;

@@ -14,6 +14,21 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Imaging.Simulator
     {
         private readonly IPropertyBagControlClient controlClient;
 
+        /// <summary>
+        /// Reads the simulator capabilities from the client's property bag once.
+        /// </summary>
+        public ImagingSimulatorCapabilityHelper(IPropertyBagControlClient controlClient)
+        {
+            this.controlClient = controlClient ?? throw new ArgumentNullException(nameof(controlClient));
+            capabilityCache = new ImagingSimulatorCapabilityCache(this.controlClient.PropertyBag);
+            capabilityCache.FetchCapabilities(ImagingSimulatorPropertyId.DriftRate_X, ImagingSimulatorPropertyId.DriftRate_Y, ImagingSimulatorPropertyId.ImagePattern, ImagingSimulatorPropertyId.Noise, ImagingSimulatorPropertyId.Scale);
+            DriftRate_X = capabilityCache.GetCapability(ImagingSimulatorPropertyId.DriftRate_X) as CapabilityRange<double>;
+            DriftRate_Y = capabilityCache.GetCapability(ImagingSimulatorPropertyId.DriftRate_Y) as CapabilityRange<double>;
+            ImagePattern = capabilityCache.GetCapability(ImagingSimulatorPropertyId.ImagePattern) as CapabilityList<ImagingSimulatorImagePattern>;
+            Noise = capabilityCache.GetCapability(ImagingSimulatorPropertyId.Noise) as CapabilityRange<uint>;
+            ScaleCapabilities = capabilityCache.GetCapability(ImagingSimulatorPropertyId.Scale) as CapabilityRange<uint>;
+        }
+
         #region Disposable
         [SuppressMessage("Microsoft.Design", "CA1063:ImplementIDisposableCorrectly", Justification = "This class is sealed so the protected Constructor warning is false")]
         private void Dispose(bool disposing)

@@ -9,7 +9,7 @@ namespace NORVOLOR.Mustang.Acquisition.CommonData.Management.Communication
     /// <summary>
     /// The server end of a TCP data connection. It serves one client at a time: it reads the
     /// client's id, raises Connected, then answers the client's pings until the client leaves, and
-    /// then waits for the next client. Port 0 in the address takes a free port.
+    /// then waits for the next client. Port 0 in the address (Mono reads it as -1) takes a free port.
     /// </summary>
     internal sealed class TcpServerConnection : IServerConnection
     {
@@ -33,7 +33,7 @@ namespace NORVOLOR.Mustang.Acquisition.CommonData.Management.Communication
         public void Start()
         {
             var uri = this.ConnectionInfo.Uri;
-            this.listener = new TcpListener(TcpConnection.Resolve(uri.Host), uri.Port);
+            this.listener = new TcpListener(TcpConnection.Resolve(uri.Host), Math.Max(uri.Port, 0));
             this.listener.Start();
             var port = ((IPEndPoint)this.listener.LocalEndpoint).Port;
             this.ConnectionInfo.Uri = new UriBuilder(uri) { Port = port }.Uri;

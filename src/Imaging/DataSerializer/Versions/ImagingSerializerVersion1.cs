@@ -49,7 +49,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Imaging.DataSerializer.
         public void SerializeImagingData(ImagingBufferItem bufferItem, BinaryWriter writer)
         {
             // Sanity check
-            if (bufferItem.ImagingBufferType == ImagingBufferType.None)
+            if (bufferItem.ImagingBufferType == ImagingBufferType.Unknown)
             {
                 throw new System.InvalidOperationException("Invalid ImagingBufferType");
             }
@@ -63,10 +63,6 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Imaging.DataSerializer.
             switch (bufferItem.ImagingBufferType)
             {
                 case ImagingBufferType.ImageData:
-                case ImagingBufferType.QualityTest:
-                case ImagingBufferType.PreLeftAscan:
-                case ImagingBufferType.PreRightAscan:
-                case ImagingBufferType.PostRightAscan:
                     SerializeImagingDataImpl(bufferItem, writer);
                     break;
             }

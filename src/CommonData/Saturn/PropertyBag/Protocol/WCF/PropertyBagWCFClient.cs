@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -6,6 +7,7 @@ using System.ServiceModel;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Practices.EnterpriseLibrary.Validation;
+using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.Logging;
 using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.PropertyBag.WriteCollection;
 using NORVOLOR.Mustang.Acquisition.Interfaces.Saturn;
 
@@ -21,6 +23,8 @@ namespace NORVOLOR.Mustang.Acquisition.CommonData.Saturn.PropertyBag.Protocol.WC
         private readonly Func<IPropertyBagContractWCF> channelProvider;
         private readonly object informationLock = new object();
         private PropertyObjectInfo[] information;
+        private readonly BlockingCollection<string> batches = new BlockingCollection<string>();
+        private Thread eventThread;
 
         public PropertyBagWCFClient(Func<IPropertyBagContractWCF> channelProvider)
         {
@@ -33,13 +37,18 @@ namespace NORVOLOR.Mustang.Acquisition.CommonData.Saturn.PropertyBag.Protocol.WC
 
         /// <summary>
         /// Raises <see cref="PropertyChanged"/> for each change of the server's batch, in order, on
-        /// the calling thread.
+        /// this client's event thread: a handler may call the server, and on Mono a call made on
+        /// the callback thread waits out its timeout for a reply that only that thread would read.
         /// </summary>
         public void PropertyBagEvent(string newEvents)
         {
-            foreach (var change in PropertyValueSerializer.DeserializeEvents(newEvents))
+            lock (this.batches)
             {
-                this.PropertyChanged?.Invoke(this, new PropertyObjectChangedEventArgs(change.Path, change.Value));
+                if (!this.batches.IsAddingCompleted)
+                {
+                    this.eventThread = this.eventThread ?? this.StartEventThread();
+                    this.batches.Add(newEvents);
+                }
             }
         }
 
@@ -139,6 +148,23 @@ namespace NORVOLOR.Mustang.Acquisition.CommonData.Saturn.PropertyBag.Protocol.WC
         public void Dispose()
         {
             this.PropertyChanged = null;
+            lock (this.batches)
+            {
+                this.batches.CompleteAdding();
+            }
+        }
+
+        private Thread StartEventThread()
+        {
+            var thread = new Thread(() =>
+            {
+                foreach (var change in this.batches.GetConsumingEnumerable().SelectMany(PropertyValueSerializer.DeserializeEvents))
+                {
+                    LoggingHelpers.WrappedAction(() => this.PropertyChanged?.Invoke(this, new PropertyObjectChangedEventArgs(change.Path, change.Value)));
+                }
+            }) { IsBackground = true, Name = "Property bag events" };
+            thread.Start();
+            return thread;
         }
 
         private PropertyObjectInfo[] Information

@@ -1,0 +1,10 @@
+// Part of the stand-in acquisition server (stubs/Server), which plays the hardware box for the
+// library's clients. It is not the product's server.
+using NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Imaging;
+
+namespace NORVOLOR.Mustang.Acquisition.StandIn.Imaging
+{
+    public sealed class ImagingControlService : ImageService<ImagingNode>, IImagingControl
+    {
+    }
+}
