@@ -1,5 +1,4 @@
 using NORVOLOR.Mustang.Acquisition.CommonData.Management.BoxRegistration;
-using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.Helpers;
 using NORVOLOR.Mustang.Acquisition.Interfaces.Management.BoxRegistrationManager;
 using NORVOLOR.Mustang.Acquisition.Interfaces.Management.SystemManager;
 using NORVOLOR.Mustang.Common;

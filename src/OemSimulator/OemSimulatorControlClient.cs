@@ -8,6 +8,10 @@ using System.Windows;
 using log4net;
 using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.Acquisition;
 
+// The tests reach the client through its internal constructor: the connection helper that creates
+// it needs WPF, which Mono lacks.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Tests")]
+
 namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.OemSimulator
 {
     /// <summary>

@@ -22,6 +22,30 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.BeamControl.Helper
 
         #endregion
 
+        #region Constructors
+
+        public BeamControlCapabilityHelper(BeamControlControlClient controlClient)
+        {
+            this.controlClient = controlClient;
+            this.capabilityCache = new BeamControlCapabilityCache(this.controlClient.PropertyBag);
+            this.capabilityCache.FetchCapabilities(BeamControlPropertyId.ChordStartPause_us,
+                                                   BeamControlPropertyId.Dwell_us,
+                                                   BeamControlPropertyId.MainsSyncMode,
+                                                   BeamControlPropertyId.RunUpPixels,
+                                                   BeamControlPropertyId.ScanAreaVoltages,
+                                                   BeamControlPropertyId.ScanVoltageLimits);
+
+            // A capability that the server lacks, or that has another type, stays null.
+            this.ChordStartPauseCapabilities = this.capabilityCache.GetCapability(BeamControlPropertyId.ChordStartPause_us) as CapabilityRange<uint>;
+            this.DwellTimeCapabilities = this.capabilityCache.GetCapability(BeamControlPropertyId.Dwell_us) as CapabilityRange<double>;
+            this.MainsSyncModeCapabilities = this.capabilityCache.GetCapability(BeamControlPropertyId.MainsSyncMode) as CapabilityList<MainsSyncMode>;
+            this.RunUpPixelsCapabilities = this.capabilityCache.GetCapability(BeamControlPropertyId.RunUpPixels) as CapabilityRange<uint>;
+            this.ScanAreaVoltagesCapabilities = this.capabilityCache.GetCapability(BeamControlPropertyId.ScanAreaVoltages) as ScanVoltageLimitsCapabilities;
+            this.ScanVoltageLimitsCapabilities = this.capabilityCache.GetCapability(BeamControlPropertyId.ScanVoltageLimits) as ScanVoltageLimitsCapabilities;
+        }
+
+        #endregion
+
         #region Methods
 
         private void Dispose(bool disposing)

@@ -1,7 +1,6 @@
 using System;
 using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.Capabilities;
 using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.BeamControl;
-using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.FaultManagement;
 
 namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.BeamControl.Helper
 {

@@ -14,6 +14,22 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.OemSimulator.Helper
 
         private OemSimulatorCapabilityCache oemSimulatorCapabilityCache;
 
+        public OemSimulatorCapabilityHelper(IPropertyBagControlClient oemSimulatorControlClient)
+        {
+            this.oemSimulatorControlClient = oemSimulatorControlClient;
+            this.oemSimulatorCapabilityCache = new OemSimulatorCapabilityCache(this.oemSimulatorControlClient.PropertyBag);
+            this.oemSimulatorCapabilityCache.FetchCapabilities(BeamControlPropertyId.ChordStartPause_us,
+                                                               BeamControlPropertyId.Dwell_us,
+                                                               BeamControlPropertyId.ScanAreaVoltages,
+                                                               BeamControlPropertyId.ScanVoltageLimits);
+
+            // A capability that the server lacks, or that has another type, stays null.
+            this.ChordStartPause_us = this.oemSimulatorCapabilityCache.GetCapability(BeamControlPropertyId.ChordStartPause_us) as CapabilityRange<uint>;
+            this.Dwell_us = this.oemSimulatorCapabilityCache.GetCapability(BeamControlPropertyId.Dwell_us) as CapabilityRange<double>;
+            this.ScanAreaVoltagesCapabilities = this.oemSimulatorCapabilityCache.GetCapability(BeamControlPropertyId.ScanAreaVoltages) as ScanVoltageLimitsCapabilities;
+            this.ScanVoltageLimitsCapabilities = this.oemSimulatorCapabilityCache.GetCapability(BeamControlPropertyId.ScanVoltageLimits) as ScanVoltageLimitsCapabilities;
+        }
+
         #region IDisposable Members
 
         /// <summary>

@@ -10,7 +10,8 @@ namespace NORVOLOR.Mustang.Acquisition.StandIn.Core
 {
     /// <summary>
     /// Hosts every stand-in service of this assembly, each at net.tcp://localhost:PORT/ followed
-    /// by the name of its service contract, with one node per service.
+    /// by the name of its service contract, with one node per service. Mono's net.tcp listeners
+    /// cannot share a port, so the services, in the order of their names, take PORT, PORT+1, ...
     /// </summary>
     public sealed class StandInServer : IDisposable
     {
@@ -29,7 +30,7 @@ namespace NORVOLOR.Mustang.Acquisition.StandIn.Core
 
         public void Start()
         {
-            var services = typeof(StandInServer).Assembly.GetTypes().Where(t => !t.IsAbstract && NodeTypeOf(t) != null).ToList();
+            var services = typeof(StandInServer).Assembly.GetTypes().Where(t => !t.IsAbstract && NodeTypeOf(t) != null).OrderBy(t => t.FullName).ToList();
             foreach (var service in services)
             {
                 this.nodes[NodeTypeOf(service)] = (Node)Activator.CreateInstance(NodeTypeOf(service));
@@ -39,7 +40,8 @@ namespace NORVOLOR.Mustang.Acquisition.StandIn.Core
             foreach (var service in services)
             {
                 var contract = ContractOf(service);
-                var address = new Uri(this.BaseAddress, ContractDescription.GetContract(contract).Name);
+                var port = new UriBuilder(this.BaseAddress) { Port = this.BaseAddress.Port + this.hosts.Count }.Uri;
+                var address = new Uri(port, ContractDescription.GetContract(contract).Name);
                 var host = new StandInServiceHost(service, this.nodes[NodeTypeOf(service)]);
                 host.AddServiceEndpoint(contract, Binding(), address);
                 var behavior = host.Description.Behaviors.Find<ServiceBehaviorAttribute>();

@@ -1,0 +1,10 @@
+namespace NORVOLOR.Mustang.Acquisition.CommonData.Saturn.SystemControl.SystemInformation
+{
+    /// <summary>
+    /// The kind of hardware box.
+    /// </summary>
+    public enum ProductModel
+    {
+        OEMSim,
+    }
+}

@@ -1,0 +1,30 @@
+// Part of the stand-in acquisition server (stubs/Server), which plays the hardware box for the
+// library's clients. It is not the product's server.
+using System.Windows;
+using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.Acquisition;
+using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.BeamControl;
+using NORVOLOR.Mustang.Acquisition.Interfaces.Management.Scan;
+using NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.OemSimulator;
+using NORVOLOR.Mustang.Acquisition.StandIn.Core;
+
+namespace NORVOLOR.Mustang.Acquisition.StandIn.OemSimulator
+{
+    /// <summary>
+    /// TryResume resumes a requested pause or a pause at the end of a frame alike: the contract
+    /// has nothing else to continue a scan with.
+    /// </summary>
+    public sealed class OemSimulatorService : PropertyBagService<OemSimulatorNode>, IOemSimulatorControl
+    {
+        public void PositionBeam(BeamLocation beamLocation) => this.Node.PositionBeam(beamLocation);
+
+        public void SetupScan(IScanObjectCollection scanObjectCollection, int numberOfScanFrames, Size pixelSize) => this.Node.Setup(scanObjectCollection, numberOfScanFrames);
+
+        public void StartScan(bool pauseAtEndOfEachFrame) => this.Node.Start(pauseAtEndOfEachFrame);
+
+        public void StopScan(ScanStopMode scanStopMode) => this.Node.Stop(scanStopMode);
+
+        public bool TryPause(PauseResumeReason pauseReason) => this.Node.TryPause();
+
+        public bool TryResume(PauseResumeReason resumeReason) => this.Node.TryResume(false) || this.Node.TryResume(true);
+    }
+}
