@@ -13,23 +13,6 @@ using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.Acquisition;
 
 namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DriftCorrection.Helpers
 {
-    /// <summary>
-    /// Shared contract for the electron and FSD drift image sources, so drift correction can set up
-    /// and poll either one in the same way.
-    /// </summary>
-    public interface IDriftImageSetup
-    {
-        void SetupPropertiesForDrift();
-
-        CapabilityRange<double> DwellRange { get; }
-
-        bool IsAcquiring { get; }
-
-        bool IsAcquiringDrift { get; }
-
-        void AcquisitionComplete(int sourceId);
-    }
-
     public sealed class FsdDriftHelper : IDriftImageSetup, IDisposable
     {
         private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
@@ -54,6 +37,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DriftCorrection.Helpers
             this.fsdControlClient = new FsdControlClient(address, string.Format("{0} ({1})", "FsdDriftHelper", address));
             this.fsdDetectorHelper = new FsdDetectorHelper(this.fsdControlClient);
             this.fsdPropertyState = new FsdPropertyState(this.fsdDetectorHelper);
+            this.fsdPropertyState.UpdateCache();
             this.fsdCapabilityHelper = new FsdCapabilityHelper(this.fsdControlClient);
         }
 

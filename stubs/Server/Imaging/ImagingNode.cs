@@ -1,6 +1,7 @@
 // Part of the stand-in acquisition server (stubs/Server), which plays the hardware box for the
 // library's clients. It is not the product's server.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.Acquisition;
 using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.Capabilities;
@@ -8,6 +9,7 @@ using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.ComponentManagement;
 using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.Imaging;
 using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.Imaging.Simulator;
 using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.PropertyBag;
+using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.PropertyBag.WriteCollection;
 using NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Imaging;
 
 namespace NORVOLOR.Mustang.Acquisition.StandIn.Imaging
@@ -16,11 +18,18 @@ namespace NORVOLOR.Mustang.Acquisition.StandIn.Imaging
     /// A simulated electron imager with two inputs (Input_0 and Input_1); only Input_0 has
     /// electronic gain compensation and image mixing. An acquisition images Width x Height pixels
     /// per frame on every enabled input, each pixel from its position, the dwell and the input's
-    /// gain, offset and inversion.
+    /// gain, offset and inversion. The drift correction helper names four settings otherwise
+    /// (ImagerDwell_us, ImagingInputCount, ImageEnabled, ImageInputVoltageGroup): both names are
+    /// one setting.
     /// </summary>
     public sealed class ImagingNode : ImageNode
     {
         private const int Inputs = 2;
+
+        private static readonly Dictionary<string, string> DriftNames = new Dictionary<string, string>
+        {
+            ["Dwell_Microseconds"] = "ImagerDwell_us", ["MaxSimultaneousInputs"] = "ImagingInputCount", ["Enable"] = "ImageEnabled", ["InputVoltages"] = "ImageInputVoltageGroup",
+        };
 
         public ImagingNode()
         {
@@ -58,6 +67,12 @@ namespace NORVOLOR.Mustang.Acquisition.StandIn.Imaging
                 this.AddSetting(input + "ImagingInputSettings", new ImagingInputSettings(1), new ImagingInputSettingsCapabilities(new[] { 1, 2, 4 }), "PropInputSettings");
             }
 
+            foreach (var info in this.Bag.Information.Where(i => DriftName(i.FullPath) != null).ToList())
+            {
+                this.Bag.Add(DriftName(info.FullPath), this.Bag.Get(info.FullPath), info.Capability);
+            }
+
+            this.Bag.Changed += this.ChangeDriftNames;
             this.Bag.Rule = this.Refusal;
         }
 
@@ -81,6 +96,31 @@ namespace NORVOLOR.Mustang.Acquisition.StandIn.Imaging
             var inputs = Enumerable.Range(0, Inputs).Where(i => this.Bag.Get<bool>($"Input_{i}/Enable")).Select(i => (byte)i).ToList();
             var settings = inputs.ToDictionary(i => i, i => (Gain: this.Bag.Get<double>($"Input_{i}/DigitalGain"), Offset: this.Bag.Get<ushort>($"Input_{i}/DigitalOffset"), Invert: this.Bag.Get<bool>($"Input_{i}/Invert")));
             return new ImageAcquisition(proxy, inputs, width * this.Height, this.Frames, dwell, (input, index) => ImageAcquisition.Pixel(ImageAcquisition.Signal(index, width, dwell), settings[input].Gain, settings[input].Offset, settings[input].Invert), ending);
+        }
+
+        /// <summary>
+        /// The other name of the same setting, or null.
+        /// </summary>
+        private static PropertyPath DriftName(PropertyPath path)
+        {
+            var segments = path.ToString().Split('/');
+            var names = DriftNames.FirstOrDefault(pair => pair.Key == segments.Last() || pair.Value == segments.Last());
+            if (names.Key == null)
+            {
+                return null;
+            }
+
+            segments[segments.Length - 1] = names.Key == segments.Last() ? names.Value : names.Key;
+            return string.Join("/", segments);
+        }
+
+        private void ChangeDriftNames(IReadOnlyList<PropertyObjectIdValuePair> changes)
+        {
+            var others = changes.Select(pair => new PropertyObjectIdValuePair(DriftName(pair.Path), pair.Value)).Where(pair => pair.Path != null && !Equals(this.Bag.Get(pair.Path), pair.Value)).ToList();
+            if (others.Count > 0)
+            {
+                this.Bag.SetAll(others);
+            }
         }
 
         /// <summary>
@@ -111,6 +151,7 @@ namespace NORVOLOR.Mustang.Acquisition.StandIn.Imaging
                 case "ImageMixingSelect":
                     return this.Bag.Get<bool>(input + "/ImageMixingSupported") ? null : $"{input} does not mix images.";
                 case "InputVoltages":
+                case "ImageInputVoltageGroup":
                     var limits = this.Bag.Get<ImagingInputVoltageLimitsCapabilities>(input + "/PropVoltageLimits");
                     return value is ImagingInputVoltages voltages && voltages.Negative_V >= limits.Minimum_V && voltages.Positive_V <= limits.Maximum_V ? null : $"{path} lies outside {limits.Minimum_V} to {limits.Maximum_V} V.";
                 case "ImagingInputSettings":
