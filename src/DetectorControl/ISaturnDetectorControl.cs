@@ -1,6 +1,5 @@
 using System.ServiceModel;
 using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.PropertyBag.Protocol.WCF;
-using NORVOLOR.Mustang.Acquisition.Interfaces.Management.SystemManager;
 
 namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DetectorControl
 {

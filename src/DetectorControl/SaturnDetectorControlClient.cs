@@ -2,7 +2,6 @@ using System;
 using System.ServiceModel;
 using log4net;
 using NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Common;
-using NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ebsd;
 
 namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DetectorControl
 {
