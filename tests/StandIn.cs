@@ -1,7 +1,6 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
-using System.Threading;
 using NORVOLOR.Mustang.Acquisition.StandIn.Core;
 
 namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Tests
@@ -14,9 +13,6 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Tests
     {
         private static readonly Lazy<StandInServer> Instance = new Lazy<StandInServer>(() =>
         {
-            // Mono's pool grows slowly; WCF callbacks and the tests' own waits would queue behind
-            // each other.
-            ThreadPool.SetMinThreads(64, 64);
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             var port = ((IPEndPoint)listener.LocalEndpoint).Port;

@@ -20,7 +20,21 @@ namespace NORVOLOR.Mustang.Acquisition.StandIn
             }
 
             Console.WriteLine("Stand-in server running; Ctrl+C stops it.");
-            Thread.Sleep(Timeout.Infinite);
+            using (var stopping = new ManualResetEventSlim())
+            {
+                Console.CancelKeyPress += (sender, e) =>
+                {
+                    e.Cancel = true;
+                    stopping.Set();
+                };
+                stopping.Wait();
+            }
+
+            // The sessions hear that the server goes before it does.
+            foreach (var node in server.Nodes)
+            {
+                node.DisconnectSessions();
+            }
         }
     }
 }

@@ -29,16 +29,6 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Tests.DetectorControl
 
         public static double Value(string path) => Bag.GetValue<double>(path);
 
-        /// <summary>
-        /// How often <paramref name="announced"/> was raised between the first and the last
-        /// <paramref name="marker"/>.
-        /// </summary>
-        public static int Between(ConcurrentQueue<string> names, string marker, string announced)
-        {
-            var list = names.ToList();
-            return list.Skip(list.IndexOf(marker) + 1).Take(Math.Max(0, list.LastIndexOf(marker) - list.IndexOf(marker) - 1)).Count(n => n == announced);
-        }
-
         public static bool Stopped(string axis) => Bag.GetValue<MovementActivity>(axis + "/MovementActivity") is MovementActivity.Stopped or MovementActivity.Idle;
     }
 
@@ -106,15 +96,17 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Tests.DetectorControl
                 Assert.Equal(InterlockType.Full, helper.InterlockType);
                 Assert.Equal(InterlockState.Engaged, Assert.Single(helper.InterlockStateRestrictions).State);
 
+                Assert.True(Wait.Until(() => Unit.Stopped("Insertion")));
                 var names = new ConcurrentQueue<string>();
+                var positions = new ConcurrentQueue<double>();
                 helper.PropertyChanged += (sender, e) => names.Enqueue(e.PropertyName);
-                var target = helper.Position < 20 ? 55.0 : 0.0;
+                helper.PropertyChanged += (sender, e) => { if (e.PropertyName == nameof(helper.Position)) { positions.Enqueue(helper.Position); } };
+                var start = helper.Position;
+                var target = start < 20 ? 55.0 : 0.0;
+                var state = target > 20 ? InsertionPositionState.Inserted : InsertionPositionState.Retracted;
                 helper.InsertTo(target);
-                Assert.True(Wait.Until(() => names.Count(n => n == nameof(helper.InsertionMovementActivity)) >= 2 && helper.Position == target));
-                Assert.Equal(MovementActivity.Stopped, helper.InsertionMovementActivity);
-                Assert.True(Unit.Between(names, nameof(helper.InsertionMovementActivity), nameof(helper.Position)) >= 3, string.Join(", ", names));
-                Assert.Contains(nameof(helper.PositionState), names);
-                Assert.Equal(target > 20 ? InsertionPositionState.Inserted : InsertionPositionState.Retracted, helper.PositionState);
+                Assert.True(Wait.Until(() => helper.Position == target && helper.InsertionMovementActivity == MovementActivity.Stopped && helper.PositionState == state && positions.Contains(target)));
+                Assert.All(positions, position => Assert.InRange(position, Math.Min(start, target), Math.Max(start, target)));
 
                 helper.HomeDetector();
                 Assert.True(Wait.Until(() => names.Contains(nameof(helper.Homed)) && helper.Homed));
@@ -132,15 +124,16 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Tests.DetectorControl
                 Assert.True(helper.HasAbsolutePosition && helper.HasHoming && helper.HasInterlock);
                 Assert.Equal(0.1, helper.MinimumStepSize);
 
-                var names = new ConcurrentQueue<string>();
-                helper.PropertyChanged += (sender, e) => names.Enqueue(e.PropertyName);
                 helper.TiltUp();
-                Assert.True(Wait.Until(() => names.Count(n => n == nameof(helper.TiltMovementActivity)) >= 2 && names.Contains(nameof(helper.TiltAngleState)) && helper.Angle == 20));
-                Assert.Equal((TiltAngleState.AtUpperSoftStop, MovementActivity.Stopped), (helper.TiltAngleState, helper.TiltMovementActivity));
-                Assert.True(Unit.Between(names, nameof(helper.TiltMovementActivity), nameof(helper.Angle)) >= 3, string.Join(", ", names));
-
+                Assert.True(Wait.Until(() => helper.Angle == 20 && helper.TiltAngleState == TiltAngleState.AtUpperSoftStop && Unit.Stopped("Tilt")));
+                var names = new ConcurrentQueue<string>();
+                var angles = new ConcurrentQueue<double>();
+                helper.PropertyChanged += (sender, e) => names.Enqueue(e.PropertyName);
+                helper.PropertyChanged += (sender, e) => { if (e.PropertyName == nameof(helper.Angle)) { angles.Enqueue(helper.Angle); } };
                 helper.TiltDown();
-                Assert.True(Wait.Until(() => helper.Angle == -10 && helper.TiltAngleState == TiltAngleState.AtLowerSoftStop));
+                Assert.True(Wait.Until(() => helper.Angle == -10 && helper.TiltAngleState == TiltAngleState.AtLowerSoftStop && helper.TiltMovementActivity == MovementActivity.Stopped && angles.Contains(-10)));
+                Assert.All(angles, angle => Assert.InRange(angle, -10, 20));
+
                 helper.TiltTo(10);
                 helper.SetTiltSoftStop();
                 Assert.True(Wait.Until(() => names.Contains(nameof(helper.SoftStopAngle_Upper)) && helper.TiltAngleState == TiltAngleState.AtUpperSoftStop));

@@ -45,6 +45,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Tests.DriftCorrection
         public void ClientRaisesItsEventsFromTheServersCallbacksAndDataStream()
         {
             Select("imaging_standin");
+            Node.Drift = default(Vector);
             Imaging.Bag.Set("Input_0/Enable", true);
             var sources = Enumerable.Range(0, 2).Count(i => Imaging.Bag.Get<bool>($"Input_{i}/Enable"));
             var client = new SaturnDriftCorrectionControlClient(Address);

@@ -81,30 +81,41 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Tests.Fsd
         public void DetectorModelFollowsTheServerBothWays()
         {
             SetInputs(gains: new[] { 1.0, 1.0, 1.0 }, numerators: new sbyte[] { 1, 1, 1 });
+            Node.Bag.Set("AcquisitionMode", FsdAcquisitionMode.SinglePixel);
+            Node.Bag.Set("AdcCaptureTriggerSource", FsdAdcCaptureTriggerSource.External);
             using (var detector = new FsdDetectorHelper(Client))
             {
                 Assert.Equal(3, detector.InputArray.Length);
                 Assert.Equal("Top", detector.InputArray[2].Location.Name);
                 Assert.Equal(Node.Bag.Get<double>("Dwell_us"), detector.Dwell_us);
+                Assert.Equal((FsdAcquisitionMode.SinglePixel, FsdAdcCaptureTriggerSource.External), (detector.AcquisitionMode, detector.AdcCaptureTriggerSource));
 
                 detector.InputArray[1].DigitalGain = 2.5;
                 detector.InputArray[1].Invert = true;
                 detector.MathChannel.Denominator = 4;
                 detector.Dwell_us = 4;
-                detector.AcquisitionMode = FsdAcquisitionMode.SinglePixel;
-                detector.AdcCaptureTriggerSource = FsdAdcCaptureTriggerSource.External;
+                detector.AcquisitionMode = FsdAcquisitionMode.Cont;
+                detector.AdcCaptureTriggerSource = FsdAdcCaptureTriggerSource.Internal;
                 Assert.Equal(2.5, Node.Bag.Get<double>("Input_1/Gain"));
                 Assert.True(Node.Bag.Get<bool>("Input_1/Invert"));
                 Assert.Equal((ushort)4, Node.Bag.Get<ushort>("MathChannel/Denominator"));
                 Assert.Equal(4.0, Node.Bag.Get<double>("Dwell_Time_µs"));
-                Assert.Equal(FsdAcquisitionMode.SinglePixel, Node.Bag.Get<FsdAcquisitionMode>("AcqMode"));
-                Assert.Equal(FsdAdcCaptureTriggerSource.External, Node.Bag.Get<FsdAdcCaptureTriggerSource>("AdcCaptureTriggerSource"));
+                Assert.Equal(FsdAcquisitionMode.Cont, Node.Bag.Get<FsdAcquisitionMode>("AcqMode"));
+                Assert.Equal(FsdAdcCaptureTriggerSource.Internal, Node.Bag.Get<FsdAdcCaptureTriggerSource>("AdcCaptureTriggerSource"));
 
                 Node.Bag.Set("Input_2/Dc_Offset", 9);
                 Node.Bag.Set("MathChannel/Enable", true);
-                Node.Bag.Set("AcqMode", FsdAcquisitionMode.Cont);
+                Node.Bag.Set("AcqMode", FsdAcquisitionMode.SinglePixel);
                 Node.Bag.Set("AcquisitionStateFlags", AcquisitionStates.Acquiring);
-                Assert.True(Wait.Until(() => detector.InputArray[2].Pedestal == 9 && detector.MathChannel.Enable && detector.AcquisitionMode == FsdAcquisitionMode.Cont && detector.AcquisitionState == AcquisitionStates.Acquiring));
+                Assert.True(Wait.Until(() => detector.InputArray[2].Pedestal == 9 && detector.MathChannel.Enable && detector.AcquisitionMode == FsdAcquisitionMode.SinglePixel && detector.AcquisitionState == AcquisitionStates.Acquiring));
+
+                // Server changes are not written back: older values would land over newer ones.
+                foreach (var gain in new[] { 11.0, 12.0, 13.0, 14.0, 15.0 })
+                {
+                    Node.Bag.Set("Input_0/DigitalGain", gain);
+                }
+
+                Assert.False(Wait.Until(() => Node.Bag.Get<double>("Input_0/DigitalGain") != 15, 1500));
 
                 Node.Bag.Set("Input_0/Adc_Sum", 77);
                 Node.Bag.Set("Input_0/AdcCurrent", 8);
@@ -114,6 +125,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Tests.Fsd
             }
 
             Node.Bag.Set("AcquisitionState", AcquisitionStates.None);
+            Node.Bag.Set("AcqMode", FsdAcquisitionMode.Cont);
             Node.Bag.Set("MathChannel/Enable", false);
             Node.Bag.Set("Dwell_us", 1);
         }

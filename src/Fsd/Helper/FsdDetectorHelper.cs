@@ -116,6 +116,9 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Fsd.Helper
             }
             //Fetch Properties only available at Root Level
             Dwell_us = FetchProperty<double>(FsdPropertyId.Dwell_us);
+            AcquisitionMode = FetchProperty<FsdAcquisitionMode>(FsdPropertyId.AcquisitionMode);
+            SynchronizationMode = FetchProperty<FsdSynchronizationMode>(FsdPropertyId.SynchronizationMode);
+            AdcCaptureTriggerSource = FetchProperty<FsdAdcCaptureTriggerSource>(FsdPropertyId.AdcCaptureTriggerSource);
             //Setup and Fetch Input Properties and Subscribe to Input Changed Events
             InputArray = SetupInputArray();
             //Setup and Fetch MathChannel Properties and Subscribe to MathChannel Changed Events
@@ -143,9 +146,9 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Fsd.Helper
             await Task.Run(() =>
             {
                 // The flag stays true for the whole dispatch so that setters raised by server
-                // values are not echoed back to the server by OnClientPropertyChanged, which
-                // checks it under the same lock. Both handlers must take this lock or the echo
-                // guard fails.
+                // values are not echoed back to the server by OnClientPropertyChanged and the
+                // input and math-channel handlers, which check it under the same lock. Every
+                // handler must take this lock or the echo guard fails.
                 lock (receivingPropertyChangedUpdateLockObject)
                 {
                     receivingPropertyChangedUpdate = true;
@@ -322,29 +325,37 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Fsd.Helper
                 return;
             }
 
-            switch (propertyId)
+            lock (receivingPropertyChangedUpdateLockObject)
             {
-                case FsdPropertyId.DigitalGain:
-                    // Each write blocks the caller's thread, which is the one raising
-                    // PropertyChanged on the input, for up to the timeout while polling the
-                    // server.
-                    AssignAndWaitProperty(fsdInput.RootPath, propertyId, fsdInput.DigitalGain);
-                    break;
-                case FsdPropertyId.Enable:
-                    AssignAndWaitProperty(fsdInput.RootPath, propertyId, fsdInput.Enable);
-                    break;
-                case FsdPropertyId.Invert:
-                    AssignAndWaitProperty(fsdInput.RootPath, propertyId, fsdInput.Invert);
-                    break;
-                case FsdPropertyId.Numerator:
-                    AssignAndWaitProperty(fsdInput.RootPath, propertyId, fsdInput.Numerator);
-                    break;
-                case FsdPropertyId.Pedestal:
-                    AssignAndWaitProperty(fsdInput.RootPath, propertyId, fsdInput.Pedestal);
-                    break;
-                default:
-                    break;
+                if (receivingPropertyChangedUpdate)
+                {
+                    return;
+                }
 
+                switch (propertyId)
+                {
+                    case FsdPropertyId.DigitalGain:
+                        // Each write blocks the caller's thread, which is the one raising
+                        // PropertyChanged on the input, for up to the timeout while polling the
+                        // server.
+                        AssignAndWaitProperty(fsdInput.RootPath, propertyId, fsdInput.DigitalGain);
+                        break;
+                    case FsdPropertyId.Enable:
+                        AssignAndWaitProperty(fsdInput.RootPath, propertyId, fsdInput.Enable);
+                        break;
+                    case FsdPropertyId.Invert:
+                        AssignAndWaitProperty(fsdInput.RootPath, propertyId, fsdInput.Invert);
+                        break;
+                    case FsdPropertyId.Numerator:
+                        AssignAndWaitProperty(fsdInput.RootPath, propertyId, fsdInput.Numerator);
+                        break;
+                    case FsdPropertyId.Pedestal:
+                        AssignAndWaitProperty(fsdInput.RootPath, propertyId, fsdInput.Pedestal);
+                        break;
+                    default:
+                        break;
+
+                }
             }
         }
 
@@ -358,16 +369,24 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Fsd.Helper
                 return;
             }
 
-            switch (propertyId)
+            lock (receivingPropertyChangedUpdateLockObject)
             {
-                case FsdPropertyId.Enable:
-                    AssignAndWaitProperty(mathChannel.RootPath, propertyId, mathChannel.Enable);
-                    break;
-                case FsdPropertyId.Denominator:
-                    AssignAndWaitProperty(mathChannel.RootPath, propertyId, mathChannel.Denominator);
-                    break;
-                default:
-                    break;
+                if (receivingPropertyChangedUpdate)
+                {
+                    return;
+                }
+
+                switch (propertyId)
+                {
+                    case FsdPropertyId.Enable:
+                        AssignAndWaitProperty(mathChannel.RootPath, propertyId, mathChannel.Enable);
+                        break;
+                    case FsdPropertyId.Denominator:
+                        AssignAndWaitProperty(mathChannel.RootPath, propertyId, mathChannel.Denominator);
+                        break;
+                    default:
+                        break;
+                }
             }
         }
 

@@ -28,6 +28,8 @@ namespace NORVOLOR.Mustang.Acquisition.StandIn.Core
 
         public IEnumerable<Uri> Addresses => this.addresses.Values;
 
+        public IEnumerable<Node> Nodes => this.nodes.Values;
+
         public void Start()
         {
             var services = typeof(StandInServer).Assembly.GetTypes().Where(t => !t.IsAbstract && NodeTypeOf(t) != null).OrderBy(t => t.FullName).ToList();

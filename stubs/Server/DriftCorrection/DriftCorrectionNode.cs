@@ -56,9 +56,9 @@ namespace NORVOLOR.Mustang.Acquisition.StandIn.DriftCorrection
         }
 
         /// <summary>
-        /// How far the feature moves each frame, in pixels.
+        /// How far the feature moves each frame, in pixels: one pixel along x unless set.
         /// </summary>
-        public Vector Drift { get; set; }
+        public Vector Drift { get; set; } = new Vector(1, 0);
 
         public ScanAreaVoltages TrackArea { get; private set; }
 

@@ -22,6 +22,7 @@ namespace NORVOLOR.Mustang.Acquisition.CommonData.Saturn.PropertyBag.Protocol.WC
     {
         private readonly Func<IPropertyBagContractWCF> channelProvider;
         private readonly object informationLock = new object();
+        private readonly object callLock = new object();
         private PropertyObjectInfo[] information;
         private readonly BlockingCollection<string> batches = new BlockingCollection<string>();
         private Thread eventThread;
@@ -34,6 +35,18 @@ namespace NORVOLOR.Mustang.Acquisition.CommonData.Saturn.PropertyBag.Protocol.WC
         public event EventHandler<PropertyObjectChangedEventArgs> PropertyChanged;
 
         private IPropertyBagContractWCF Channel => this.channelProvider();
+
+        /// <summary>
+        /// Makes one call on the channel at a time: on Mono, calls made at the same time on one
+        /// duplex channel while callbacks arrive on it can get each other's replies.
+        /// </summary>
+        private TResult Call<TResult>(Func<IPropertyBagContractWCF, TResult> call)
+        {
+            lock (this.callLock)
+            {
+                return call(this.Channel);
+            }
+        }
 
         /// <summary>
         /// Raises <see cref="PropertyChanged"/> for each change of the server's batch, in order, on
@@ -69,7 +82,7 @@ namespace NORVOLOR.Mustang.Acquisition.CommonData.Saturn.PropertyBag.Protocol.WC
 
         public T GetValue<T>(PropertyPath path)
         {
-            var data = this.Channel.GetPropertyValue(path);
+            var data = this.Call(c => c.GetPropertyValue(path));
             if (data == null)
             {
                 throw new KeyNotFoundException($"The property bag has no object {path}.");
@@ -81,7 +94,7 @@ namespace NORVOLOR.Mustang.Acquisition.CommonData.Saturn.PropertyBag.Protocol.WC
         public bool TryGetValue<T>(PropertyPath path, out T value)
         {
             value = default(T);
-            var data = this.Channel.GetPropertyValue(path);
+            var data = this.Call(c => c.GetPropertyValue(path));
             if (data == null)
             {
                 return false;
@@ -102,7 +115,7 @@ namespace NORVOLOR.Mustang.Acquisition.CommonData.Saturn.PropertyBag.Protocol.WC
 
         public void SetValue<T>(PropertyPath path, T value)
         {
-            var results = this.Channel.SetPropertyValue(path, PropertyValueSerializer.Serialize(value));
+            var results = this.Call(c => c.SetPropertyValue(path, PropertyValueSerializer.Serialize(value)));
             if (results == null)
             {
                 throw new KeyNotFoundException($"The property bag has no object {path}.");
@@ -125,7 +138,7 @@ namespace NORVOLOR.Mustang.Acquisition.CommonData.Saturn.PropertyBag.Protocol.WC
 
         public void ExecuteObject(PropertyPath path, object parameter = null)
         {
-            if (!this.Channel.ExecutePropertyObject(path, PropertyValueSerializer.Serialize(parameter)))
+            if (!this.Call(c => c.ExecutePropertyObject(path, PropertyValueSerializer.Serialize(parameter))))
             {
                 throw new KeyNotFoundException($"The property bag has no object {path}.");
             }
@@ -173,14 +186,14 @@ namespace NORVOLOR.Mustang.Acquisition.CommonData.Saturn.PropertyBag.Protocol.WC
             {
                 lock (this.informationLock)
                 {
-                    return this.information ?? (this.information = this.Channel.GetPropertyObjectInformation());
+                    return this.information ?? (this.information = this.Call(c => c.GetPropertyObjectInformation()));
                 }
             }
         }
 
         private bool WriteCollection(PropertyObjectCollection collection, ValidationResults results, string caller, Guid transactionId)
         {
-            var refusals = this.Channel.SetPropertyWriteCollection(collection.ToArray(), caller, transactionId);
+            var refusals = this.Call(c => c.SetPropertyWriteCollection(collection.ToArray(), caller, transactionId));
             foreach (var refusal in refusals)
             {
                 results?.Add(refusal);
