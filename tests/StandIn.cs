@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using NORVOLOR.Mustang.Acquisition.StandIn.Core;
 
 namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Tests
@@ -13,6 +14,9 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Tests
     {
         private static readonly Lazy<StandInServer> Instance = new Lazy<StandInServer>(() =>
         {
+            // On Mono each open WCF session holds a pool thread, and the tests keep theirs open.
+            // Mono's pool takes this minimum only while it is not saturated (Mono.runsettings).
+            ThreadPool.SetMinThreads(200, 200);
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             var port = ((IPEndPoint)listener.LocalEndpoint).Port;

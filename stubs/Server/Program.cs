@@ -20,15 +20,13 @@ namespace NORVOLOR.Mustang.Acquisition.StandIn
             }
 
             Console.WriteLine("Stand-in server running; Ctrl+C stops it.");
-            using (var stopping = new ManualResetEventSlim())
+            var stopping = new ManualResetEventSlim();
+            Console.CancelKeyPress += (sender, e) =>
             {
-                Console.CancelKeyPress += (sender, e) =>
-                {
-                    e.Cancel = true;
-                    stopping.Set();
-                };
-                stopping.Wait();
-            }
+                e.Cancel = true;
+                stopping.Set();
+            };
+            stopping.Wait();
 
             // The sessions hear that the server goes before it does.
             foreach (var node in server.Nodes)
