@@ -33,7 +33,9 @@ namespace NORVOLOR.Mustang.Acquisition.StandIn.DetectorControl
     /// </summary>
     public sealed class DetectorControlNode : Node
     {
-        private const int StepMilliseconds = 50;
+        // Ten announcements a second at most: Mono's net.tcp sends a session under 20 messages a
+        // second, and the replies to its calls wait behind them.
+        private const int StepMilliseconds = 100;
         private const double InsertedPosition = 50;
         private const double ConeEdge = 20;
         private const double ReferencePosition = 5;
@@ -49,9 +51,9 @@ namespace NORVOLOR.Mustang.Acquisition.StandIn.DetectorControl
         };
 
         private readonly object syncObject = new object();
-        private readonly Axis insertion = new Axis("Insertion/Position", "Insertion/MovementState", 0, 60, 1);
-        private readonly Axis angle = new Axis("Tilt/Angle", "Tilt/MovementState", -10, 20, 0.5);
-        private readonly Axis elevation = new Axis("Tilt/Elevation", "Tilt/MovementState", 0, 15, 0.25);
+        private readonly Axis insertion = new Axis("Insertion/Position", "Insertion/MovementState", 0, 60, 2);
+        private readonly Axis angle = new Axis("Tilt/Angle", "Tilt/MovementState", -10, 20, 1);
+        private readonly Axis elevation = new Axis("Tilt/Elevation", "Tilt/MovementState", 0, 15, 0.5);
 
         public DetectorControlNode()
         {
