@@ -55,9 +55,9 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.BeamControl
 
         internal void SetupScan(IScanObjectCollection scanObjectCollection, int numberOfScanFrames, int scanFrameRepeatCount, Size pixelSize)
         {
-            // The repeat count is narrowed to ushort. Values outside 0 to 65535 wrap instead of
-            // throwing.
-            this.Channel.SetupScan(scanObjectCollection, numberOfScanFrames, (ushort)scanFrameRepeatCount, pixelSize);
+            // The repeat count is narrowed to ushort. Values outside 0 to 65535 throw
+            // OverflowException instead of wrapping.
+            this.Channel.SetupScan(scanObjectCollection, numberOfScanFrames, checked((ushort)scanFrameRepeatCount), pixelSize);
         }
 
         internal void StartScan(bool pauseAtEndOfEachFrame)

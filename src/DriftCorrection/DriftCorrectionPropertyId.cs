@@ -22,18 +22,21 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DriftCorrection
         /// <summary>
         /// Service Info for the currently selected ScanDevice
         /// </summary>
+        [EnumMember]
         [Property(DisplayString = "Active scan device service information", ValueType = typeof(ServiceInformation))]
         ActiveScanDeviceServiceInformation = 1,
 
         /// <summary>
         /// selected ImageDevice
         /// </summary>
+        [EnumMember]
         [Property(DisplayString = "Selected Imaging device id", ValueType = typeof(string))]
         ImageDevice = 2,
 
         /// <summary>
         /// available ImageDevices
         /// </summary>
+        [EnumMember]
         [Property(DisplayString = "Available imaging devices", ValueType = typeof(Collection<ServiceInformation>))]
         ImageDevices = 3
     }

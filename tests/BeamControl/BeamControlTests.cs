@@ -171,6 +171,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Tests.BeamControl
                 {
                     new PropertyObjectIdValuePair(nameof(BeamControlPropertyId.ExternalControl), false),
                     new PropertyObjectIdValuePair(nameof(BeamControlPropertyId.ExternalMainsSyncSignalDetected), true),
+                    new PropertyObjectIdValuePair(nameof(BeamControlPropertyId.MainsSyncMode), MainsSyncMode.Internal),
                     new PropertyObjectIdValuePair(nameof(BeamControlPropertyId.MappingPixelSyncOutEnable), false),
                     new PropertyObjectIdValuePair(nameof(BeamControlPropertyId.ScanVoltageLimits), new ScanVoltageLimits(-8, 8)),
                 });
@@ -178,6 +179,8 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Tests.BeamControl
                 Assert.False(helper.ExternalControl);
                 Assert.True(helper.ExternalMainsSyncSignalDetected);
                 Assert.Contains(nameof(helper.ScanVoltageLimits), changed);
+                Assert.True(Wait.Until(() => helper.MainsSyncMode == MainsSyncMode.Internal));
+                Assert.Equal(2, changed.Count(n => n == nameof(helper.MainsSyncMode)));
                 Assert.Equal(0, written);
                 Node.Bag.Written -= count;
                 helper.MainsSyncMode = MainsSyncMode.Off;

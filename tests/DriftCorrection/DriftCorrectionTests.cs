@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Concurrent;
+using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.ServiceModel;
 using System.Windows;
 using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.BeamControl;
@@ -77,6 +79,19 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Tests.DriftCorrection
             Assert.Equal(new[] { "imaging_standin", "fsd_standin", "fsd_simulator" }, helper.ImagingDevices.Select(d => d.DeviceId));
             Assert.Equal(StandIn.AddressOf<IBeamControlControl>(), helper.ActiveScanDeviceServiceInformation.Uri);
             Assert.Equal("Scan generator", helper.BeamControlTargetComponentInfo.Name);
+        }
+
+        [Fact]
+        public void PropertyIdsPassTheDataContractSerializer()
+        {
+            var serializer = new DataContractSerializer(typeof(DriftCorrectionPropertyId));
+            foreach (DriftCorrectionPropertyId id in Enum.GetValues(typeof(DriftCorrectionPropertyId)))
+            {
+                var stream = new MemoryStream();
+                serializer.WriteObject(stream, id);
+                stream.Position = 0;
+                Assert.Equal(id, serializer.ReadObject(stream));
+            }
         }
 
         [Fact]

@@ -5,6 +5,7 @@ using System.ServiceModel;
 using System.Threading;
 using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.Capabilities;
 using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.ComponentManagement;
+using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.PropertyBag.WriteCollection;
 using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.Tests;
 using NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.SystemDiagnostics;
 using NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.SystemDiagnostics.Helpers;
@@ -19,6 +20,8 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Tests.SystemDiagnostics
         private static readonly Lazy<SystemDiagnosticsControlClient> SharedClient = new Lazy<SystemDiagnosticsControlClient>(() => new SystemDiagnosticsControlClient(StandIn.AddressOf<ISystemDiagnosticsControl>()));
 
         private static SystemDiagnosticsControlClient Client => SharedClient.Value;
+
+        private static SystemDiagnosticsNode Node => StandIn.Node<SystemDiagnosticsNode>();
 
         private static TestProgress Create(string name) => Client.CreateTest(Client.GetAvailableTests().Single(t => t.Name == name));
 
@@ -155,6 +158,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Tests.SystemDiagnostics
 
             helper.SetPropertiesViaWriteCollectionSync(new Dictionary<string, object> { { "TestProperty2", 20 }, { "TestProperty3", 30 } });
             helper.SetPropertiesViaWriteCollectionAsync(new Dictionary<string, object> { { "TestProperty4", 40 }, { "TestProperty5", 50 } });
+            Assert.True(Wait.Until(() => helper.TestProperty5 == 50));
             Assert.Equal(new[] { 20, 30, 40, 50 }, new[] { helper.TestProperty2, helper.TestProperty3, helper.TestProperty4, helper.TestProperty5 });
 
             helper.StartTestProperty1AutoUpdate(TimeSpan.FromMilliseconds(20));
@@ -166,6 +170,26 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Tests.SystemDiagnostics
             Assert.Equal(last, helper.TestProperty1);
 
             Assert.Throws<FaultException<ValidationFault>>(() => helper.StartTestProperty1AutoUpdate(TimeSpan.Zero));
+        }
+
+        [Fact]
+        public void AsyncWriteCollectionReturnsBeforeTheServerHasAnswered()
+        {
+            var helper = new SystemDiagnosticsHelper(Client);
+            var answer = new ManualResetEventSlim();
+            Action<IReadOnlyList<PropertyObjectIdValuePair>> hold = changes => answer.Wait(TimeSpan.FromSeconds(30));
+            Node.Bag.Written += hold;
+            try
+            {
+                helper.SetPropertiesViaWriteCollectionAsync(new Dictionary<string, object> { { "TestProperty6", 60 } });
+            }
+            finally
+            {
+                answer.Set();
+                Node.Bag.Written -= hold;
+            }
+
+            Assert.True(Wait.Until(() => helper.TestProperty6 == 60));
         }
     }
 }

@@ -39,6 +39,8 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.BeamControl.Helper
 
         private ScanVoltageLimits scanVoltageLimits;
 
+        private Task serverUpdates = Task.CompletedTask;
+
         #endregion
 
         #region Constructors
@@ -93,8 +95,9 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.BeamControl.Helper
                                                             PropertyObjectChangedEventArgs ea)
         {
             // The update runs on the thread pool, so the PropertyChanged events it triggers are
-            // raised on a pool thread, not the caller's thread.
-            await Task.Factory.StartNew(() =>
+            // raised on a pool thread, not the caller's thread. Each update follows the one
+            // before, so server changes are applied in the order the bag raised them.
+            await (this.serverUpdates = this.serverUpdates.ContinueWith(_ =>
                                         {
                                             lock (this.receivingPropertyChangedUpdateLockObject)
                                             {
@@ -103,13 +106,19 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.BeamControl.Helper
                                                 // the lock, sees the flag, and skips writing the
                                                 // value back to the server.
                                                 this.receivingPropertyChangedUpdate = true;
-                                                this.HandleServerPropertyChanged(sender, ea);
-                                                this.receivingPropertyChangedUpdate = false;
+                                                try
+                                                {
+                                                    this.HandleServerPropertyChanged(sender, ea);
+                                                }
+                                                finally
+                                                {
+                                                    this.receivingPropertyChangedUpdate = false;
+                                                }
                                             }
                                         },
                                         CancellationToken.None,
-                                        TaskCreationOptions.None,
-                                        TaskScheduler.Default).ConfigureAwait(true);
+                                        TaskContinuationOptions.None,
+                                        TaskScheduler.Default)).ConfigureAwait(true);
         }
 
         private void HandleServerPropertyChanged(object sender,
@@ -132,6 +141,15 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.BeamControl.Helper
                     // ExternalControl is not cached. The getter reads the bag, so a notification
                     // is all that is needed here.
                     this.RaisePropertyChanged(nameof(this.ExternalControl));
+                    break;
+                case BeamControlPropertyId.MainsSyncMode:
+                    // Stored through the field: the property's setter writes to the bag itself.
+                    if ((MainsSyncMode)ea.State != this.mainsSyncMode)
+                    {
+                        this.mainsSyncMode = (MainsSyncMode)ea.State;
+                        this.RaisePropertyChanged(nameof(this.MainsSyncMode));
+                    }
+
                     break;
                 case BeamControlPropertyId.MappingPixelSyncOutEnable:
                     // The casts assume ea.State holds exactly these types. Any other type throws

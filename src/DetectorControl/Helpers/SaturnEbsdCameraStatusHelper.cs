@@ -45,7 +45,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DetectorControl.Helpers
 
         private void Dispose(bool disposing)
         {
-            if(disposing)
+            if(disposing && this.detectorControlClient != null)
             {
                 this.detectorControlClient.PropertyBag.PropertyChanged -= DetectorControlPropertyBag_PropertyChanged;
                 this.detectorControlClient = null;

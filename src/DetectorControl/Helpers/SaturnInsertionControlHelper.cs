@@ -34,6 +34,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DetectorControl.Helpers
         private readonly SaturnDetectorControlClient detectorControlClient;
         private readonly IPropertyBag controlClientPropertyBag;
         private readonly Timer positionUpdateTimer;
+        private Task updates = Task.CompletedTask;
         private const int PositionUpdateFrequencyInMs = 250;
 
         private bool proximityStateClear;
@@ -317,7 +318,8 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DetectorControl.Helpers
 
         private void ServerPropertyBag_PropertyChanged(object sender, PropertyObjectChangedEventArgs e)
         {
-            _ = Task.Factory.StartNew(() =>
+            // Each change is handled after the one before, in the order the bag raised them.
+            updates = updates.ContinueWith(_ =>
              {
                  try
                  {
@@ -354,7 +356,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DetectorControl.Helpers
                  {
                      Log.Error(Invariant($"Failed to update value for {e.FullPath}: {e.State}"), ex);
                  }
-             }, CancellationToken.None, TaskCreationOptions.None, TaskScheduler.Default);
+             }, CancellationToken.None, TaskContinuationOptions.None, TaskScheduler.Default);
         }
 
         private void UpdatePositionUpdateTimer(MovementActivity movementActivity)

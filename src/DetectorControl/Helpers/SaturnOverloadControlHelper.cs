@@ -37,6 +37,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DetectorControl.Helpers
         /// </summary>
         private readonly int numberOfSegments; // number of segments for the detector on this client
         private SaturnDetectorControlClient detectorControlClient; // detector control client
+        private Task updates = Task.CompletedTask; // the last notification handled
 
         // Cache values that need to be exposed to UI
         private bool autoretractEnabled;
@@ -376,9 +377,9 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DetectorControl.Helpers
         // Handler for when a property value on this client has been changed
         private void ClientPropertyBag_PropertyChanged(object sender, PropertyObjectChangedEventArgs e)
         {
-            // Handle notifications on a separate thread
-            Task.Factory.StartNew(
-                () =>
+            // Handle notifications on a separate thread, each after the one before
+            this.updates = this.updates.ContinueWith(
+                _ =>
                     {
                         try
                         {
@@ -433,7 +434,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DetectorControl.Helpers
                         }
                     },
                 CancellationToken.None,
-                TaskCreationOptions.None,
+                TaskContinuationOptions.None,
                 TaskScheduler.Default);
         }
 

@@ -28,6 +28,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DetectorControl.Helpers
         private ProximityStateTransition proximityStateTransition;
         private bool alertBehaviourOverride;
         private bool alertBehaviourOverrideAuto;
+        private Task updates = Task.CompletedTask;
 
         public SaturnProximityControlHelper(SaturnDetectorControlClient detectorControlClient)
         {
@@ -244,8 +245,9 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DetectorControl.Helpers
 
         private void ServerPropertyBag_PropertyChanged(object sender, PropertyObjectChangedEventArgs e)
         {
-            Task.Factory.StartNew(
-                () =>
+            // Each change is handled after the one before, in the order the bag raised them.
+            this.updates = this.updates.ContinueWith(
+                _ =>
                 {
                     try
                     {
@@ -260,7 +262,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DetectorControl.Helpers
                     }
                 },
                 CancellationToken.None,
-                TaskCreationOptions.None,
+                TaskContinuationOptions.None,
                 TaskScheduler.Default);
         }
 
@@ -402,6 +404,11 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DetectorControl.Helpers
                 else if (property == ProximityPropertyId.StateTransition)
                 {
                     this.UpdateProximityStateTransition();
+                }
+                else if (property == ProximityPropertyId.OffZone)
+                {
+                    this.proximityOffZone = GetProximityOffZone(this.controlClientPropertyBag);
+                    RaisePropertyChanged(nameof(ProximityOffZone));
                 }
             }
         }

@@ -411,9 +411,10 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DetectorControl.Helpers
 		private void ClientPropertyBag_PropertyChanged(object sender, PropertyObjectChangedEventArgs e)
 		{
 			// Each bag notification is handled on a thread-pool task, so the setters and their
-			// PropertyChanged events run off the caller's thread and may complete out of order. A
-			// subscriber that touches the UI has to marshal back to it.
-			Task.Factory.StartNew(() =>
+			// PropertyChanged events run off the caller's thread. Each task follows the one before,
+			// so notifications are applied in the order the bag raised them. A subscriber that
+			// touches the UI has to marshal back to it.
+			this.updates = this.updates.ContinueWith(_ =>
 			{
 
 				try
@@ -460,11 +461,12 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DetectorControl.Helpers
 					// leaves the previous value in place and nothing is thrown back to the bag.
 					Log.Error(FormattableString.Invariant($"Failed to update value for {e.FullPath}: {e.State}"), ex);
 				}
-			}, CancellationToken.None, TaskCreationOptions.None, TaskScheduler.Default);
+			}, CancellationToken.None, TaskContinuationOptions.None, TaskScheduler.Default);
 		}
 
 		#region Private Member Variables
 		private SaturnDetectorControlClient detectorControlClient;
+		private Task updates = Task.CompletedTask;
 		private bool extendedOperatingModeEnabled;
 		private OperatingMode operationMode;
 		private OperatingState operationState;

@@ -39,6 +39,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DetectorControl.Helpers
         private readonly SaturnDetectorControlClient detectorControlClient;
         private readonly IPropertyBag controlClientPropertyBag;
         private readonly Timer positionUpdateTimer;
+        private System.Threading.Tasks.Task updates = System.Threading.Tasks.Task.CompletedTask;
         /// <summary>
         /// Interval of the position poll while the detector moves, so Angle and Elevation are
         /// re-announced four times a second.
@@ -440,8 +441,9 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DetectorControl.Helpers
         private void ServerPropertyBag_PropertyChanged(object sender, PropertyObjectChangedEventArgs e)
         {
             // Each change is handled on a pool task, so the property bag's notifier never waits on
-            // listeners, but events may arrive out of order and on any thread.
-            System.Threading.Tasks.Task.Factory.StartNew(() =>
+            // listeners; each task follows the one before, so changes are handled in the order the
+            // bag raised them, though events arrive on any thread.
+            this.updates = this.updates.ContinueWith(_ =>
             {
                 try
                 {
@@ -477,7 +479,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DetectorControl.Helpers
                     // can catch it from a background task.
                     Log.Error(FormattableString.Invariant($"Failed to update value for {e.FullPath}: {e.State}"), ex);
                 }
-            }, CancellationToken.None, System.Threading.Tasks.TaskCreationOptions.None, System.Threading.Tasks.TaskScheduler.Default);
+            }, CancellationToken.None, System.Threading.Tasks.TaskContinuationOptions.None, System.Threading.Tasks.TaskScheduler.Default);
         }
 
         /// <summary>

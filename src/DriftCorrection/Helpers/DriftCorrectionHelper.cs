@@ -45,6 +45,8 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DriftCorrection.Helpers
 
         private ServiceInformation currentImageDevice;
 
+        private Task serverUpdates = Task.CompletedTask;
+
         public DriftCorrectionHelper(SaturnDriftCorrectionControlClient driftCorrectionControlClient)
         {
             // This setter attaches all of the client's event handlers. It must run before the
@@ -306,14 +308,15 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DriftCorrection.Helpers
         /// <param name="ea">Event parameter that point to configuration changed with PropertyPath and State.</param>
         private async Task HandleServerPropertyChangedAsync(object sender, PropertyObjectChangedEventArgs ea)
         {
-            await Task.Run(
-                () =>
+            // Each change is handled after the one before, in the order the bag raised them.
+            await (this.serverUpdates = this.serverUpdates.ContinueWith(
+                _ =>
                     {
                         lock (this.receivingPropertyChangedUpdateLockObject)
                         {
                             this.HandleServerPropertyChanged(sender, ea);
                         }
-                    }).ConfigureAwait(true);
+                    }, TaskScheduler.Default)).ConfigureAwait(true);
         }
 
         /// <summary>
@@ -507,9 +510,9 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DriftCorrection.Helpers
 
             set
             {
-                // The compare, the clear, the assignment and the server write all run under
-                // syncObject. A server update then cannot interleave with a local change part way
-                // through.
+                // The compare, the clear, the assignment, the server write and the new helper all
+                // run under syncObject. A server update then cannot interleave with a local change
+                // part way through.
                 lock (this.syncObject)
                 {
                     // The comparison ignores case, so changing only the letter case of a device
@@ -533,11 +536,11 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DriftCorrection.Helpers
                     {
                         this.SetProperty(DriftCorrectionPropertyId.ImageDevice, value);
                     }
-                }
 
-                // Called outside the lock, but it takes syncObject itself. It reads ImagingDevices
-                // afresh, so the helper is built from the device list at the time of the call.
-                this.CreateDriftImageSetupHelper(value, this.ImagingDevices);
+                    // It reads ImagingDevices afresh, so the helper is built from the device list
+                    // at the time of the call.
+                    this.CreateDriftImageSetupHelper(value, this.ImagingDevices);
+                }
 
                 this.RaisePropertyChanged(nameof(this.ImagingDevice));
             }

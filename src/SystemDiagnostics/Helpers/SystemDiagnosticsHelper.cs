@@ -123,8 +123,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.SystemDiagnostics.Helpe
                 propertiesToSet.Select(p =>
                     new PropertyObjectIdValuePair(new PropertyPath(p.Key), p.Value)));
             ValidationResults results = new ValidationResults();
-            var task = ControlClient.PropertyBag.SetWriteCollectionAsync(writeCollForPropertiesToSet, results);
-            if (!task.Wait(TimeSpan.FromSeconds(10))) throw new TimeoutException("Timed out setting the write collection");
+            ControlClient.PropertyBag.SetWriteCollectionAsync(writeCollForPropertiesToSet, results);
         }
 
         public void SetPropertiesViaWriteCollectionSync(Dictionary<string, object> propertiesToSet)
