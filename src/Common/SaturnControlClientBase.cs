@@ -55,13 +55,21 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Common
 
                 // Ensure Control Connection is closed.
                 var proxyChannel = this.channel as ICommunicationObject;
-                // An open or opening channel is closed gracefully. A faulted one can only be
-                // aborted, since Close would throw. Channels in other states are just dropped.
+                // An open or opening channel is closed gracefully, and aborted if that fails. A
+                // faulted one can only be aborted, since Close would throw. Channels in other
+                // states are just dropped.
                 switch (proxyChannel?.State)
                 {
                     case CommunicationState.Opened:
                     case CommunicationState.Opening:
-                        proxyChannel.Close();
+                        try
+                        {
+                            proxyChannel.Close();
+                        }
+                        catch (Exception exception) when (exception is CommunicationException || exception is TimeoutException)
+                        {
+                            proxyChannel.Abort();
+                        }
                         break;
                     case CommunicationState.Faulted:
                         proxyChannel.Abort();
@@ -316,8 +324,8 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Common
             set
             {
                 // The old factory is unhooked before it is closed, so its own Closed event does
-                // not reach subscribers. Errors on close are ignored so the swap always goes
-                // ahead.
+                // not reach subscribers. A factory that fails to close is aborted, and the swap
+                // always goes ahead.
                 if (this.ChannelFactory != null)
                 {
                     try
@@ -329,6 +337,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Common
                     }
                     catch
                     {
+                        this.ChannelFactory.Abort();
                     }
                 }
 

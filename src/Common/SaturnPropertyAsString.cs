@@ -30,8 +30,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Common
         public string FullPath { get; }
 
         /// <summary>
-        /// An FNV-style mix of the base hash and each string field. Units being null would throw
-        /// here.
+        /// An FNV-style mix of FullPath, the only field that equality compares.
         /// </summary>
         public override int GetHashCode()
         {
@@ -42,10 +41,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Common
 
                 int hash = offsetBasis32;
 
-                hash = (fnvPrime32 * hash) ^ base.GetHashCode();
-                hash = (fnvPrime32 * hash) ^ DisplayName.GetHashCode();
-                hash = (fnvPrime32 * hash) ^ FullPath.GetHashCode();
-                hash = (fnvPrime32 * hash) ^ Units.GetHashCode();
+                hash = (fnvPrime32 * hash) ^ (FullPath?.GetHashCode() ?? 0);
 
                 return hash;
             }

@@ -34,35 +34,36 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Common
 
                 this.disposed = true;
 
-                // Stop and the writer's dispose run only once a client has connected.
-                if (this.IsConnected)
+                // Stop runs whether or not a client has connected; the writer exists only once
+                // one has.
+                if (disposing)
                 {
-                    if (disposing)
+                    try
                     {
-                        try
-                        {
-                            this.ServerConnection.Connected -= ServerConnection_Connected;
-                            this.ServerConnection?.Stop();
-                        }
-                        catch (Exception ex)
-                        {
-                            Log.Error("Error stopping server connection.", ex);
-                        }
-
-                        try
-                        {
-                            this.Writer?.Dispose();
-                        }
-                        catch (ObjectDisposedException)
-                        {
-                            // We're done
-                        }
-                        catch (Exception ex)
-                        {
-                            Log.Error("Error disposing writer.", ex);
-                        }
+                        this.ServerConnection.Connected -= ServerConnection_Connected;
+                        this.ServerConnection?.Stop();
+                    }
+                    catch (Exception ex)
+                    {
+                        Log.Error("Error stopping server connection.", ex);
                     }
 
+                    try
+                    {
+                        this.Writer?.Dispose();
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                        // We're done
+                    }
+                    catch (Exception ex)
+                    {
+                        Log.Error("Error disposing writer.", ex);
+                    }
+                }
+
+                if (this.IsConnected)
+                {
                     // This setter raises Connected again, this time signalling the change to
                     // false.
                     this.IsConnected = false;
@@ -72,7 +73,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Common
 
         public void Flush()
         {
-            this.Writer.Flush();
+            this.Writer?.Flush();
         }
 
         public event EventHandler<EventArgs> Connected;

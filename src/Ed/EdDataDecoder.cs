@@ -33,8 +33,8 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed
         private const int EventOffsetBufferStart = 11;
 
         /// <summary>
-        /// The time buffer holds live time at byte 0, real time at byte 8 and the reject count at
-        /// byte 16. All three are read as doubles.
+        /// The time buffer holds live time at byte 0, real time at byte 8 (both doubles) and the
+        /// reject count at byte 16.
         /// </summary>
         private const int TimeBufferOffsetLive_µs = 0; // doubles
         private const int TimeBufferOffsetReal_µs = 8;
@@ -106,8 +106,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed
 
                     if (unpacked.EdBufferType == EdBufferType.BusyTimeUpdate)
                     {
-                        // odd, it has negative value
-                        unpacked.RejectedEventCount = (long)BitConverter.ToDouble(
+                        unpacked.RejectedEventCount = (long)BitConverter.ToUInt64(
                             data,
                             offset + EventOffsetBufferStart + TimeBufferOffsetRejectCount);
                     }

@@ -48,12 +48,12 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Imaging
         }
 
         /// <summary>
-        /// The hash is not derived from the contents of the buffer, so equal items are not
-        /// guaranteed to get equal hashes. This matters for use as a dictionary or set key.
+        /// Built from the buffer type and the buffer's length, which equal items share, so equal
+        /// items get equal hashes without reading the buffer.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return ((int)this.ImagingBufferType * 397) ^ (this.Buffer?.Length ?? -1);
         }
 
         public static bool operator ==(ImagingBufferItem b1, ImagingBufferItem b2)

@@ -143,8 +143,8 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Imaging
                 // If enabled we need to log how long we spend in this thread!
                 LoggingHelpers.WrappedAction(() =>
                 {
-                    // If no handler is subscribed, DataAcquired is null and this call throws.
-                    DataAcquired(this, new ImagingInputDataEventArgs(imagingInputIndex, inputPacketId, data));
+                    // If no handler is subscribed, DataAcquired is null and the data is dropped.
+                    DataAcquired?.Invoke(this, new ImagingInputDataEventArgs(imagingInputIndex, inputPacketId, data));
                 }, false);
             }
         }

@@ -120,7 +120,13 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.PropertyBag
                 throw new ArgumentNullException(nameof(value), "Must provide a valid value before calling CheckCapability.");
             }
 
-            DomainValidator<TE> validator = GetValidator(((CapabilityList<TE>)this.CapabilitiesCache[item]).AsEnumerable());
+            // Without such a capability there is nothing to check the value against.
+            if (!(this.CapabilitiesCache.TryGetValue(item, out var capability) && capability is CapabilityList<TE> capabilityList))
+            {
+                return new ValidationResults();
+            }
+
+            DomainValidator<TE> validator = GetValidator(capabilityList.AsEnumerable());
             return validator.Validate(value);
         }
 

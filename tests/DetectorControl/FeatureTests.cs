@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Linq;
 using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.DetectorControl.Proximity;
 using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.Ed.Detector;
@@ -8,6 +9,7 @@ using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.PropertyParameterTypes.Oper
 using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.PropertyParameterTypes.Vacuum;
 using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.SystemControl.Interlock;
 using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.SystemControl.Io;
+using NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Common;
 using NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DetectorControl.Helpers;
 using Xunit;
 
@@ -159,6 +161,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Tests.DetectorControl
                 Assert.Equal(new[] { "Camera/StatusFlags", "Camera/StatusSensorTemperature" }, properties.Select(p => p.FullPath));
                 var flags = properties[0];
                 Assert.Equal(("Status flags", "0x002A"), (flags.DisplayName, flags.Value));
+                Assert.Contains(new SaturnPropertyAsString("Flags", "Camera/StatusFlags", "", null), new HashSet<SaturnPropertyAsString>(properties));
                 Assert.Equal(("°C", (-25.0).ToString("F1")), (properties[1].Units, properties[1].Value));
 
                 var changed = false;

@@ -116,6 +116,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Tests.Ed
             cache.FetchCapabilities(new PropertyPath("Segment_1"), EdPropertyId.EnergyRange, EdPropertyId.EdPHAL_DetectorCableLength);
             Assert.True(cache.CheckCapabilityList(EdPropertyId.EnergyRange, EdEnergyRange.Range10keV).IsValid);
             Assert.False(cache.CheckCapabilityList(EdPropertyId.EnergyRange, EdEnergyRange.Range40keV).IsValid);
+            Assert.True(cache.CheckCapabilityList(EdPropertyId.PeakingTime_s, 1e-6).IsValid);
             Assert.NotNull(cache.GetCapability(EdPropertyId.EdPHAL_DetectorCableLength));
             Assert.Null(cache.GetCapability(EdPropertyId.PeakingTime_s));
         }

@@ -57,6 +57,21 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Tests.Ed
         }
 
         [Fact]
+        public void DetectorWithoutASerialNumberGivesAnEmptyOne()
+        {
+            Node.Bag.Set("DetectorProperties/DetectorSerialNumber", null);
+            try
+            {
+                var detector = EdDetectorFactory.Create(EdSession.Shared.Client);
+                Assert.Equal((string.Empty, ".P7"), (detector.DetectorSerialNo, detector.HardwareSignature));
+            }
+            finally
+            {
+                Node.Bag.Set("DetectorProperties/DetectorSerialNumber", "XM-1042");
+            }
+        }
+
+        [Fact]
         public void XActDetectorComputesItsReadings()
         {
             Node.Bag.Set("DetectorType", EdDetectorType.XCeed);

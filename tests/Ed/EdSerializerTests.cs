@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed;
 using NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed.DataSerializer;
 using NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed.DataSerializer.Versions;
@@ -59,6 +61,17 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Tests.Ed
         }
 
         [Fact]
+        public void DecoderReadsTheRejectCountOfABusyTimeUpdate()
+        {
+            var payload = new[] { BitConverter.GetBytes(10.0), BitConverter.GetBytes(12.0), BitConverter.GetBytes(800UL) }.SelectMany(b => b).ToArray();
+            var record = new byte[] { 0xFF, 0xFF, 0, 0, 0, 0, (byte)EdBufferType.BusyTimeUpdate }.Concat(BitConverter.GetBytes(payload.Length)).Concat(payload).ToArray();
+            using (var busy = EdDataDecoder.UnpackEdPixelData(0, record.Length, record).Single())
+            {
+                Assert.Equal((10.0, 12.0, 800L), (busy.LiveTime_µs, busy.RealTime_µs, busy.RejectedEventCount));
+            }
+        }
+
+        [Fact]
         public void MemoryMapCarriesPixelEventsWithinTheProcess()
         {
             var server = EdMemoryMapSerializerFactory.Instance("ed_1", 0, true);
@@ -87,6 +100,27 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Tests.Ed
             {
                 EdMemoryMapSerializerFactory.FreeObject(client);
                 EdMemoryMapSerializerFactory.FreeObject(server);
+            }
+        }
+
+        [Fact]
+        public async Task MemoryMapClientLeavesTheCreationMutexFree()
+        {
+            var server = EdMemoryMapSerializerFactory.Instance("ed_1", 0, true);
+            // Stands for another process opening the map, which keeps the named mutex alive.
+            using (var mutex = new Mutex(false, "Global\\Sync_351FFF46_1_0"))
+            {
+                var client = await Task.Run(() => EdMemoryMapSerializerFactory.Instance("Index1", 0, false));
+                try
+                {
+                    Assert.True(mutex.WaitOne(5000));
+                    mutex.ReleaseMutex();
+                }
+                finally
+                {
+                    EdMemoryMapSerializerFactory.FreeObject(client);
+                    EdMemoryMapSerializerFactory.FreeObject(server);
+                }
             }
         }
     }

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.ServiceModel;
+using NORVOLOR.Mustang.Acquisition.CommonData.Management.Communication;
 using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.Acquisition;
 using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.Imaging;
 using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.Imaging.Simulator;
@@ -35,6 +37,14 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Tests.Imaging
             Assert.True(Wait.Until(() => Node.DataClients.Any(id => id.Contains("imaging connect"))));
             Assert.Equal("Electron imager", new ImagingConfigurationHelper(client).TargetComponentInfo.Name);
             Assert.False(client.TryResumeAcquisition());
+        }
+
+        [Fact]
+        public void DataProxyDisposedBeforeAnyClientStopsListening()
+        {
+            var connection = ConnectionFactory.ConnectionObject<IServerConnection>(ConnectionFactory.ConnectionInfoObject(new Uri("tcp://localhost:0/"), InstanceBehaviour.NewInstance, "early dispose"));
+            new ImagingServerProxy(connection).Dispose();
+            Assert.Equal(ConnectionStatus.Disconnected, connection.Status);
         }
 
         [Fact]
@@ -246,6 +256,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Tests.Imaging
             Assert.Equal((2, 5, 30, 12), (image.SourceId, image.FeatureId, image.PixelIndexOffset, image.DataOffset));
             Assert.Equal(new byte[] { 8, 0, 7, 0 }, image.Data.Skip(image.DataOffset));
             Assert.Equal(3, BitConverter.ToInt32(items[1].Buffer, 0));
+            Assert.Single(new HashSet<ImagingBufferItem> { items[1], new ImagingBufferItem(ImagingBufferType.AcquisitionFrameStarting, BitConverter.GetBytes(3)) });
 
             var framed = new MemoryStream();
             serializer.WriteData(packet, new BinaryWriter(framed));

@@ -175,6 +175,11 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed.DataSerializer
 
                     memoryMap = MemoryMappedFile.OpenExisting(LocalNamespace + memmapId, MemoryMappedFileRights.Read);
                 }
+                finally
+                {
+                    // The client owns the mutex as well, whether it created it or waited for it.
+                    flush.ReleaseMutex();
+                }
 
                 view = memoryMap.CreateViewAccessor(0, MemoryMapSize, MemoryMappedFileAccess.Read);                
 

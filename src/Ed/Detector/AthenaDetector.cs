@@ -220,19 +220,19 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed.Detector
 
                 case Athena_BackVoltage:
                     {
-                        return ReadBiasVoltage(propertyId, XMaxDetectorProperties.BackVoltage);
+                        return ReadBiasVoltage(propertyId, AthenaDetectorProperties.BackVoltage);
                     }
                 case Athena_Ring1Voltage:
                     {
-                        return ReadBiasVoltage(propertyId, XMaxDetectorProperties.Ring1Voltage);
+                        return ReadBiasVoltage(propertyId, AthenaDetectorProperties.Ring1Voltage);
                     }
                 case Athena_RingNVoltage:
                     {
-                        return ReadBiasVoltage(propertyId, XMaxDetectorProperties.RingNVoltage);
+                        return ReadBiasVoltage(propertyId, AthenaDetectorProperties.RingNVoltage);
                     }
                 case Athena_SubstrateVoltage:
                     {
-                        return ReadBiasVoltage(propertyId, XMaxDetectorProperties.SubstrateVoltage);
+                        return ReadBiasVoltage(propertyId, AthenaDetectorProperties.SubstrateVoltage);
                     }
                 default:
                     {

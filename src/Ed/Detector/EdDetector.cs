@@ -571,7 +571,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed.Detector
                 //NPI-3330
                 //Left and right trim serial number, since there could be leading or trailing spaces coming from camera serial number computed
                 //by manufacturing reading the PID.
-                detectorSerialNo = detectorSerialNo.Trim();
+                detectorSerialNo = detectorSerialNo?.Trim() ?? string.Empty;
 
                 //NPI-3335 Remove invalid characters.
                 foreach (var c in Path.GetInvalidFileNameChars())

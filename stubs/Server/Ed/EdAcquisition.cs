@@ -19,8 +19,8 @@ namespace NORVOLOR.Mustang.Acquisition.StandIn.Ed
     /// AcquisitionStarting, then every 100 ms of real time the events of each enabled segment
     /// (SpectrumEvents: one uint16 channel per event; BinnedSpectrumArray: one uint32 count per
     /// channel; with BufferedDataEnabled all events come at the end as one BufferedData record) and a
-    /// BusyTimeUpdate (doubles: live µs, real µs, rejected events), until the segment's preset time
-    /// is reached or it is stopped, and then an AdjustedTimeUpdate (live µs, real µs) and
+    /// BusyTimeUpdate (doubles: live µs, real µs; uint64: rejected events), until the segment's
+    /// preset time is reached or it is stopped, and then an AdjustedTimeUpdate (live µs, real µs) and
     /// AcquisitionFinished. Events arrive at InputCountRate_cps; each takes twice the peaking time,
     /// during which arriving events are rejected. An ADC sample acquisition sends, for each set,
     /// AdcSampleSetStarting, AdcSampleRate (double, Hz), AdcSampleEvents (256 int16 samples) and
@@ -140,7 +140,7 @@ namespace NORVOLOR.Mustang.Acquisition.StandIn.Ed
                             Record(w, segment.EventType, pixel, segment.Events);
                         }
 
-                        Record(w, EdBufferType.BusyTimeUpdate, pixel, Doubles(segment.Live_us, segment.Real_us, segment.Rejected));
+                        Record(w, EdBufferType.BusyTimeUpdate, pixel, Doubles(segment.Live_us, segment.Real_us).Concat(BitConverter.GetBytes((ulong)segment.Rejected)).ToArray());
                         if (finished)
                         {
                             if (buffered)

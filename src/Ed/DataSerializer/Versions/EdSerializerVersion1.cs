@@ -120,10 +120,10 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed.DataSerializer.Versi
 
             var dataLength = BitConverter.ToInt32(packedData, PACKED_OFFSET_DATA_LENGTH);
 
-            var edDataLength = PACKED_OFFSET_DATA + dataLength;
+            var edDataLength = PACKED_OFFSET_DATA + (long)dataLength;
 
             // Trailing bytes beyond the stated length are allowed and ignored.
-            if (packedData.Length < edDataLength)
+            if (dataLength < 0 || packedData.Length < edDataLength)
             {
                 throw new ArgumentException(
                     FormattableString.Invariant($"Expected buffer to be at least {edDataLength} bytes in length."),

@@ -79,9 +79,9 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed.DataSerializer.Versi
             dataLength = BitConverter.ToInt32(packedData, PACKED_OFFSET_DATA_LENGTH);
             dataOffset = PACKED_OFFSET_DATA;
 
-            var edDataLength = PACKED_OFFSET_DATA + dataLength;
+            var edDataLength = PACKED_OFFSET_DATA + (long)dataLength;
 
-            if (packedData.Length < edDataLength)
+            if (dataLength < 0 || packedData.Length < edDataLength)
             {
                 throw new ArgumentException(
                     $"Expected buffer to be at least {edDataLength} bytes in length.",
