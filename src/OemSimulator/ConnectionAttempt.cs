@@ -98,8 +98,8 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.OemSimulator
             this.timeoutTimer.Change(TimeSpan.FromMinutes(3.0d), TimeSpan.FromMilliseconds(-1d));
 
             // The task is marked long running because it blocks on the semaphore for up to the
-            // timeout. If the token is already cancelled the task never runs, and the returned
-            // task never completes.
+            // timeout. It is not given the token, so that it always runs: a token that is already
+            // cancelled ends the wait at once and cancels the returned task.
             Task.Factory.StartNew(() =>
             {
                 // Wait for a connection or for the task to be abandoned
@@ -140,7 +140,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.OemSimulator
                 // Return the simulator service connection
                 taskCompletionSource.SetResult(new OemSimulatorControlClient(this.serviceInformation.Uri));
 
-            }, cancellationToken, TaskCreationOptions.LongRunning, TaskScheduler.Default);
+            }, CancellationToken.None, TaskCreationOptions.LongRunning, TaskScheduler.Default);
 
             return taskCompletionSource.Task;
         }

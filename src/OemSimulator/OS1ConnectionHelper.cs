@@ -18,8 +18,8 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.OemSimulator
     [CallbackBehavior(UseSynchronizationContext = false, ConcurrencyMode = ConcurrencyMode.Multiple)]
     internal class OS1ConnectionHelper : NotificationBase, IBoxRegistrationManagerNotify, IDisposable, ISystemManagerNotify
     {
-        private readonly object availableOS1BoxesLockObject;
-        private readonly object availableServicesLockObject;
+        internal readonly object availableOS1BoxesLockObject;
+        internal readonly object availableServicesLockObject;
         private BoxRegistrationManagerClient boxRegistrationManagerClient;
         private SystemManagerClient systemManagerClient;
 
@@ -28,7 +28,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.OemSimulator
             this.AvailableOS1Boxes = new ObservableCollection<BoxInformation>();
             this.availableOS1BoxesLockObject = new object();
             // Lets WPF bindings read the collection while callbacks on other threads change it;
-            // writers are expected to hold this same lock object.
+            // writers, and readers outside bindings, hold this same lock object.
             BindingOperations.EnableCollectionSynchronization(this.AvailableOS1Boxes, this.availableOS1BoxesLockObject);
 
             this.AvailableServices = new ObservableCollection<ServiceInformation>();
@@ -42,15 +42,27 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.OemSimulator
             {
                 // Only boxes of the OEM simulator product model are kept; the other models are
                 // filtered out here and in every box callback.
-                this.AvailableOS1Boxes.AddRange(this.boxRegistrationManagerClient.GetAvailableSaturnBoxes().Where(b => b.ProductModel == CommonData.Saturn.SystemControl.SystemInformation.ProductModel.OEMSim));
+                lock (this.availableOS1BoxesLockObject)
+                {
+                    this.AvailableOS1Boxes.AddRange(this.boxRegistrationManagerClient.GetAvailableSaturnBoxes().Where(b => b.ProductModel == CommonData.Saturn.SystemControl.SystemInformation.ProductModel.OEMSim));
+                }
 
-                this.AvailableServices.AddRange(this.systemManagerClient.GetServiceList().Where(s => s.ServiceCategoryExt == ServiceCategory.OEMSim));
+                lock (this.availableServicesLockObject)
+                {
+                    this.AvailableServices.AddRange(this.systemManagerClient.GetServiceList().Where(s => s.ServiceCategoryExt == ServiceCategory.OEMSim));
+                }
             }
             catch (EndpointNotFoundException epnfe)
             {
-                // At this point the two clients are already open and are not closed if the
+                // At this point the two clients are already open; they are closed before the
                 // constructor throws.
+                this.Dispose(true);
                 throw new InvalidOperationException("Failed to connect to the AZtec services", epnfe);
+            }
+            catch
+            {
+                this.Dispose(true);
+                throw;
             }
         }
 
@@ -116,7 +128,11 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.OemSimulator
         {
             if (boxInformation.ProductModel == CommonData.Saturn.SystemControl.SystemInformation.ProductModel.OEMSim)
             {
-                this.AvailableOS1Boxes.Add(boxInformation);
+                lock (this.availableOS1BoxesLockObject)
+                {
+                    this.AvailableOS1Boxes.Add(boxInformation);
+                }
+
                 this.RaisePropertyChanged("AvailableOS1Boxes");
             }
         }
@@ -129,14 +145,18 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.OemSimulator
         {
             if (boxInformation.ProductModel == CommonData.Saturn.SystemControl.SystemInformation.ProductModel.OEMSim)
             {
-                BoxInformation box = this.AvailableOS1Boxes.Where(b => b.SerialNumber.Equals(boxInformation.SerialNumber, StringComparison.OrdinalIgnoreCase)).SingleOrDefault();
-
-                if (box != null)
+                lock (this.availableOS1BoxesLockObject)
                 {
-                    this.AvailableOS1Boxes.Remove(box);
+                    BoxInformation box = this.AvailableOS1Boxes.Where(b => b.SerialNumber.Equals(boxInformation.SerialNumber, StringComparison.OrdinalIgnoreCase)).SingleOrDefault();
+
+                    if (box != null)
+                    {
+                        this.AvailableOS1Boxes.Remove(box);
+                    }
+
+                    this.AvailableOS1Boxes.Add(boxInformation);
                 }
 
-                this.AvailableOS1Boxes.Add(boxInformation);
                 this.RaisePropertyChanged("AvailableOS1Boxes");
             }
         }
@@ -148,11 +168,14 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.OemSimulator
         {
             if (boxInformation.ProductModel == CommonData.Saturn.SystemControl.SystemInformation.ProductModel.OEMSim)
             {
-                BoxInformation box = this.AvailableOS1Boxes.Where(b => b.SerialNumber.Equals(boxInformation.SerialNumber, StringComparison.OrdinalIgnoreCase)).SingleOrDefault();
-
-                if (box != null)
+                lock (this.availableOS1BoxesLockObject)
                 {
-                    this.AvailableOS1Boxes.Remove(box);
+                    BoxInformation box = this.AvailableOS1Boxes.Where(b => b.SerialNumber.Equals(boxInformation.SerialNumber, StringComparison.OrdinalIgnoreCase)).SingleOrDefault();
+
+                    if (box != null)
+                    {
+                        this.AvailableOS1Boxes.Remove(box);
+                    }
                 }
 
                 this.RaisePropertyChanged("AvailableOS1Boxes");
@@ -222,7 +245,11 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.OemSimulator
             {
                 // Services that are already listed are not checked for, so the same service can be
                 // added twice.
-                this.AvailableServices.AddRange(available);
+                lock (this.availableServicesLockObject)
+                {
+                    this.AvailableServices.AddRange(available);
+                }
+
                 this.RaisePropertyChanged("AvailableServices");
             }
         }
@@ -233,11 +260,14 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.OemSimulator
 
             if (available.Any())
             {
-                foreach (ServiceInformation removed in available)
+                lock (this.availableServicesLockObject)
                 {
-                    // Remove uses ServiceInformation equality, so an entry goes away only if the
-                    // passed instance compares equal to the stored one.
-                    this.AvailableServices.Remove(removed);
+                    foreach (ServiceInformation removed in available)
+                    {
+                        // Remove uses ServiceInformation equality, so an entry goes away only if the
+                        // passed instance compares equal to the stored one.
+                        this.AvailableServices.Remove(removed);
+                    }
                 }
 
                 this.RaisePropertyChanged("AvailableServices");

@@ -70,7 +70,11 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.OemSimulator
 
             // SingleOrDefault throws if two available boxes share a serial number that differs
             // only in case.
-            BoxInformation boxInformation = AvailableBoxes.Where(b => b.SerialNumber.Equals(serialNumber, StringComparison.OrdinalIgnoreCase)).SingleOrDefault();
+            BoxInformation boxInformation;
+            lock (this.OS1ConnectionHelper.availableOS1BoxesLockObject)
+            {
+                boxInformation = AvailableBoxes.Where(b => b.SerialNumber.Equals(serialNumber, StringComparison.OrdinalIgnoreCase)).SingleOrDefault();
+            }
 
             if (boxInformation == null)
             {
@@ -85,7 +89,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.OemSimulator
             }
 
             // Connection attempts are tracked per serial number, compared without regard to case,
-            // and a second attempt for the same box throws until the first one completes.
+            // and a second attempt for the same box throws until the first one ends.
             lock (this.connectionAttemptsLockObject)
             {
                 if (this.connectionAttempts.Any(a => a.SerialNumber.Equals(serialNumber, StringComparison.OrdinalIgnoreCase)))
@@ -100,8 +104,25 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.OemSimulator
                 // on another thread cannot check it before it is in the list.
                 Task<OemSimulatorControlClient> task = connectionAttempt.Start();
 
-                //Check if we're complete because we're possibly faster than the event
-                connectionAttempt.CheckComplete(this.OS1ConnectionHelper.AvailableServices);
+                // An attempt that ends without a service (timeout, cancellation) leaves the list too,
+                // so the box can be connected again.
+                task.ContinueWith(t =>
+                {
+                    lock (this.connectionAttemptsLockObject)
+                    {
+                        this.connectionAttempts.Remove(connectionAttempt);
+                    }
+                }, TaskContinuationOptions.NotOnRanToCompletion);
+
+                //Check if we're complete because we're possibly faster than the event; a complete
+                //attempt leaves the list, as CheckConnectionAttemptsComplete does
+                lock (this.OS1ConnectionHelper.availableServicesLockObject)
+                {
+                    if (connectionAttempt.CheckComplete(this.OS1ConnectionHelper.AvailableServices))
+                    {
+                        this.connectionAttempts.Remove(connectionAttempt);
+                    }
+                }
 
                 return task;
             }
@@ -117,11 +138,14 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.OemSimulator
             {
                 Collection<ConnectionAttempt> completedAttempts = new Collection<ConnectionAttempt>();
 
-                foreach (ConnectionAttempt connectionAttempt in this.connectionAttempts)
+                lock (this.OS1ConnectionHelper.availableServicesLockObject)
                 {
-                    if (connectionAttempt.CheckComplete(this.OS1ConnectionHelper.AvailableServices))
+                    foreach (ConnectionAttempt connectionAttempt in this.connectionAttempts)
                     {
-                        completedAttempts.Add(connectionAttempt);
+                        if (connectionAttempt.CheckComplete(this.OS1ConnectionHelper.AvailableServices))
+                        {
+                            completedAttempts.Add(connectionAttempt);
+                        }
                     }
                 }
 

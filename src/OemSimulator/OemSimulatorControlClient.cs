@@ -79,12 +79,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.OemSimulator
         {
             LoggingHelpers.WrappedAction(() =>
             {
-                // The null check and the invocation read the field twice, so a handler removed on
-                // another thread in between can cause a NullReferenceException.
-                if (this.BeamPositioned != null)
-                {
-                    this.BeamPositioned(this, new BeamLocationEventArgs(position));
-                }
+                this.BeamPositioned?.Invoke(this, new BeamLocationEventArgs(position));
             }, false);
         }
 
@@ -92,10 +87,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.OemSimulator
         {
             LoggingHelpers.WrappedAction(() =>
             {
-                if (this.Finished != null)
-                {
-                    this.Finished(this, new ScanResultEventArgs(scanResult));
-                }
+                this.Finished?.Invoke(this, new ScanResultEventArgs(scanResult));
             }, false);
         }
 
@@ -103,10 +95,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.OemSimulator
         {
             LoggingHelpers.WrappedAction(() =>
             {
-                if (this.FrameComplete != null)
-                {
-                    this.FrameComplete(this, new FrameCountEventArgs(framesScanned));
-                }
+                this.FrameComplete?.Invoke(this, new FrameCountEventArgs(framesScanned));
             }, false);
         }
 
@@ -114,10 +103,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.OemSimulator
         {
             LoggingHelpers.WrappedAction(() =>
             {
-                if (this.FrameStarted != null)
-                {
-                    this.FrameStarted(this, new FrameCountEventArgs(frameNumber));
-                }
+                this.FrameStarted?.Invoke(this, new FrameCountEventArgs(frameNumber));
             }, false);
         }
 
@@ -125,10 +111,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.OemSimulator
         {
             LoggingHelpers.WrappedAction(() =>
             {
-                if (this.Paused != null)
-                {
-                    this.Paused(this, EventArgs.Empty);
-                }
+                this.Paused?.Invoke(this, EventArgs.Empty);
             }, false);
         }
 
@@ -136,10 +119,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.OemSimulator
         {
             LoggingHelpers.WrappedAction(() =>
             {
-                if (this.PausedAtEndOfFrame != null)
-                {
-                    this.PausedAtEndOfFrame(this, new FrameCountEventArgs(frameNumber));
-                }
+                this.PausedAtEndOfFrame?.Invoke(this, new FrameCountEventArgs(frameNumber));
             }, false);
         }
 
@@ -147,10 +127,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.OemSimulator
         {
             LoggingHelpers.WrappedAction(() =>
             {
-                if (this.Pausing != null)
-                {
-                    this.Pausing(this, EventArgs.Empty);
-                }
+                this.Pausing?.Invoke(this, EventArgs.Empty);
             }, false);
         }
 
@@ -158,10 +135,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.OemSimulator
         {
             LoggingHelpers.WrappedAction(() =>
             {
-                if (this.Resumed != null)
-                {
-                    this.Resumed(this, EventArgs.Empty);
-                }
+                this.Resumed?.Invoke(this, EventArgs.Empty);
             }, false);
         }
 
@@ -169,10 +143,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.OemSimulator
         {
             LoggingHelpers.WrappedAction(() =>
             {
-                if (this.Resuming != null)
-                {
-                    this.Resuming(this, EventArgs.Empty);
-                }
+                this.Resuming?.Invoke(this, EventArgs.Empty);
             }, false);
         }
 
@@ -180,10 +151,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.OemSimulator
         {
             LoggingHelpers.WrappedAction(() =>
             {
-                if (this.Started != null)
-                {
-                    this.Started(this, EventArgs.Empty);
-                }
+                this.Started?.Invoke(this, EventArgs.Empty);
             }, false);
         }
 

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
+using System.Threading;
 using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.Acquisition;
+using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.DetectorControl;
 using NORVOLOR.Mustang.Acquisition.CommonData.Saturn.Fsd;
 using NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Common;
 using NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Fsd;
@@ -128,6 +130,54 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Tests.Fsd
             Node.Bag.Set("AcqMode", FsdAcquisitionMode.Cont);
             Node.Bag.Set("MathChannel/Enable", false);
             Node.Bag.Set("Dwell_us", 1);
+        }
+
+        [Fact]
+        public void AServerChangeTheModelCannotTakeDoesNotStopLaterClientChanges()
+        {
+            Node.Bag.Add("Input_3/Enable", true);
+            using (var detector = new FsdDetectorHelper(Client))
+            {
+                var seen = false;
+                Client.PropertyBag.PropertyChanged += (sender, e) => seen |= e.FullPath == "Input_3/Enable";
+                Node.Bag.Set("Input_3/Enable", false);
+                Assert.True(Wait.Until(() => seen));
+                Thread.Sleep(200);
+                detector.Dwell_us = 5;
+                Assert.Equal(5.0, Node.Bag.Get<double>("Dwell_us"));
+            }
+
+            Node.Bag.Remove("Input_3");
+            Node.Bag.Set("Dwell_us", 1);
+        }
+
+        [Fact]
+        public void AServerChangeOfInputTenReachesInputTen()
+        {
+            for (var i = 3; i < 11; i++)
+            {
+                foreach (var (name, value) in new (string, object)[] { ("SensorLocation", new SensorLocation()), ("DigitalGain", 1.0), ("Gain", 1.0), ("Enable", true), ("Invert", false), ("Numerator", (sbyte)1), ("Pedestal", (ushort)0), ("AdcSum", 0), ("AdcCurrent", 0u) })
+                {
+                    Node.Bag.Add($"Input_{i}/{name}", value);
+                }
+            }
+
+            Node.Bag.Set("AllowedInputs", 11);
+            SetInputs(gains: new[] { 1.0, 1.0, 1.0 }, numerators: new sbyte[] { 1, 1, 1 });
+            try
+            {
+                using (var detector = new FsdDetectorHelper(Client))
+                {
+                    Node.Bag.Set("Input_10/DigitalGain", 7.0);
+                    Assert.True(Wait.Until(() => detector.InputArray[10].DigitalGain == 7));
+                    Assert.Equal(1.0, detector.InputArray[1].DigitalGain);
+                }
+            }
+            finally
+            {
+                Node.Bag.Set("AllowedInputs", 3);
+                Enumerable.Range(3, 8).ToList().ForEach(i => Node.Bag.Remove($"Input_{i}"));
+            }
         }
 
         [Fact]

@@ -45,6 +45,13 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Tests.OemSimulator
         }
 
         [Fact]
+        public void ConnectionAttemptStartedWithACancelledTokenEndsCancelled()
+        {
+            var task = new ConnectionAttempt("SIM42", new CancellationToken(true)).Start();
+            Assert.True(Wait.Until(() => task.IsCanceled, 2000));
+        }
+
+        [Fact]
         public void ScanPausesAtTheEndOfEachFrameUntilResumed()
         {
             var log = Record();

@@ -28,6 +28,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Fsd.Helper
         private readonly string mathPathChannel = "MathChannel";
         bool receivingPropertyChangedUpdate = false;
         private object receivingPropertyChangedUpdateLockObject = new object();
+        private Task serverUpdates = Task.CompletedTask;
 
         private bool disposedValue;
         #region Client facing IFsdDetectorHelper property members
@@ -131,19 +132,27 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Fsd.Helper
         }
 
         /// <summary>
-        /// Async void is used only because this is an event handler. Any exception thrown by the
-        /// awaited task escapes to the synchronization context rather than to the property bag.
+        /// Async void is used only because this is an event handler. An exception thrown by the
+        /// awaited task is logged here: escaping an async void method would end the process.
         /// </summary>
         private async void OnServerPropertyChanged(object sender, PropertyObjectChangedEventArgs ea)
         {
-            await HandleServerPropertyChangedAsync(sender, ea).ConfigureAwait(true);
+            try
+            {
+                await HandleServerPropertyChangedAsync(sender, ea).ConfigureAwait(true);
+            }
+            catch (Exception exception)
+            {
+                Log.ErrorExt(() => FormattableString.Invariant($"{nameof(OnServerPropertyChanged)}: {ea.FullPath}"), exception);
+            }
         }
 
         private async Task HandleServerPropertyChangedAsync(object sender, PropertyObjectChangedEventArgs ea)
         {
             // Dispatch runs on a pool thread so the property bag's event thread is not held by the
-            // lock or by handlers that may block.
-            await Task.Run(() =>
+            // lock or by handlers that may block. Each dispatch follows the previous one, so the
+            // server's changes are applied in the order they came.
+            await (serverUpdates = serverUpdates.ContinueWith(_ =>
             {
                 // The flag stays true for the whole dispatch so that setters raised by server
                 // values are not echoed back to the server by OnClientPropertyChanged and the
@@ -152,35 +161,39 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Fsd.Helper
                 lock (receivingPropertyChangedUpdateLockObject)
                 {
                     receivingPropertyChangedUpdate = true;
-
-                    // Routing is by path prefix: "Input_N..." goes to an input, "MathChannel..."
-                    // to the math channel, and everything else to root-level properties. The input
-                    // check must come first. A root property whose name begins with either prefix
-                    // would be routed to the wrong handler.
-                    if (((string)ea.FullPath).StartsWith(inputPathPrefix, StringComparison.Ordinal))
+                    try
                     {
-                        HandleFsdInputServer(sender, ea);
+                        // Routing is by path prefix: "Input_N..." goes to an input, "MathChannel..."
+                        // to the math channel, and everything else to root-level properties. The input
+                        // check must come first. A root property whose name begins with either prefix
+                        // would be routed to the wrong handler.
+                        if (((string)ea.FullPath).StartsWith(inputPathPrefix, StringComparison.Ordinal))
+                        {
+                            HandleFsdInputServer(sender, ea);
+                        }
+                        else if (((string)ea.FullPath).StartsWith(mathPathChannel, StringComparison.Ordinal))
+                        {
+                            HandleFsdMathChannelServer(sender, ea);
+                        }
+                        else
+                        {
+                            HandleLocalServer(sender, ea);
+                        }
                     }
-                    else if (((string)ea.FullPath).StartsWith(mathPathChannel, StringComparison.Ordinal))
+                    finally
                     {
-                        HandleFsdMathChannelServer(sender, ea);
+                        receivingPropertyChangedUpdate = false;
                     }
-                    else
-                    {
-                        HandleLocalServer(sender, ea);
-                    }
-                    receivingPropertyChangedUpdate = false;
                 }
                 return;
-            }).ConfigureAwait(true);
+            }, CancellationToken.None, TaskContinuationOptions.None, TaskScheduler.Default)).ConfigureAwait(true);
         }
 
         private void HandleFsdInputServer(object sender, PropertyObjectChangedEventArgs ea)
         {
-            // Matches on substring containment of the input's root path. "Input_1" is also
-            // contained in "Input_10", so with ten or more inputs the first match by array order
-            // can be the wrong input. First() throws if no input matches.
-            IFsdInput fsdInput = this.InputArray.Where(x => ((string)ea.FullPath).Contains((string)(x as IChildBag).RootPath)).First();
+            // Matches the path's first segment with the input's root path, so "Input_10/..." goes
+            // to Input_10 and not to Input_1. First() throws if no input matches.
+            IFsdInput fsdInput = this.InputArray.Where(x => ea.FullPath.RootPath == (string)(x as IChildBag).RootPath).First();
             // If the leaf name is not an FsdPropertyId, TryParse leaves propertyId at its default
             // value. The switch then acts on that default rather than ignoring the event.
             Enum.TryParse(GetPropertyName(ea.FullPath.ChildPath), out FsdPropertyId propertyId);
@@ -317,11 +330,11 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Fsd.Helper
         {
             IFsdInput fsdInput = sender as IFsdInput;
             FsdPropertyId propertyId = FsdPropertyId.DigitalGain;
-            // On failure, propertyId is overwritten with the default value, so the logged value is
-            // the enum's default rather than the unparsed name.
+            // On failure, propertyId is overwritten with the default value, so the unparsed name
+            // is logged instead.
             if (!Enum.TryParse(ea.PropertyName, out propertyId))
             {
-                Log.ErrorExt(() => FormattableString.Invariant($"{MethodInfo.GetCurrentMethod()}: Invalid Enum {propertyId}"));
+                Log.ErrorExt(() => FormattableString.Invariant($"{MethodInfo.GetCurrentMethod()}: Invalid Enum {ea.PropertyName}"));
                 return;
             }
 
@@ -365,7 +378,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Fsd.Helper
             FsdPropertyId propertyId = FsdPropertyId.DigitalGain;
             if (!Enum.TryParse(ea.PropertyName, out propertyId))
             {
-                Log.ErrorExt(() => FormattableString.Invariant($"{MethodInfo.GetCurrentMethod()}: Invalid Enum {propertyId}"));
+                Log.ErrorExt(() => FormattableString.Invariant($"{MethodInfo.GetCurrentMethod()}: Invalid Enum {ea.PropertyName}"));
                 return;
             }
 

@@ -24,6 +24,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.OemSimulator.Helper
         private bool receivingPropertyChangedUpdate;
         private ScanAreaVoltages scanAreaVoltages;
         private ScanVoltageLimits scanVoltageLimits;
+        private Task serverUpdates = Task.CompletedTask;
 
         public OemSimulatorConfigurationHelper(OemSimulatorControlClient oemSimulatorControlClient)
         {
@@ -44,7 +45,8 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.OemSimulator.Helper
 
         /// <summary>
         /// Server notifications are handed to the thread pool, so the property bag's event thread
-        /// is not blocked while the lock is taken.
+        /// is not blocked while the lock is taken. Each one follows the previous one, so they are
+        /// applied in the order they came.
         /// </summary>
         private async void OnServerPropertyChanged(object sender, PropertyObjectChangedEventArgs ea)
         {
@@ -56,7 +58,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.OemSimulator.Helper
         /// </summary>
         private async Task HandleServerPropertyChangedAsync(object sender, PropertyObjectChangedEventArgs ea)
         {
-            await Task.Factory.StartNew(() =>
+            await (this.serverUpdates = this.serverUpdates.ContinueWith(_ =>
             {
                 // The flag is set and cleared under the same lock that OnClientPropertyChanged
                 // checks. The setters below raise PropertyChanged on this same thread, the lock is
@@ -72,8 +74,8 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.OemSimulator.Helper
                 }
             },
             CancellationToken.None,
-            TaskCreationOptions.None,
-            TaskScheduler.Default).ConfigureAwait(true);
+            TaskContinuationOptions.None,
+            TaskScheduler.Default)).ConfigureAwait(true);
         }
 
         private void HandleServerPropertyChanged(object sender, PropertyObjectChangedEventArgs ea)
