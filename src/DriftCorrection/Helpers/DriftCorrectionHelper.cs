@@ -328,9 +328,9 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DriftCorrection.Helpers
         {
             // FullPath is parsed as a BeamControlPropertyId name. Paths that do not match a member
             // are ignored without a log entry.
-            if (Enum.TryParse(ea.FullPath, out BeamControlPropertyId emissionPropertyId))
+            if (Enum.TryParse(ea.FullPath, out BeamControlPropertyId beamControlPropertyId))
             {
-                this.HandleServerPropertyChanged(emissionPropertyId, ea);
+                this.HandleServerPropertyChanged(beamControlPropertyId, ea);
             }
         }
 
