@@ -449,9 +449,9 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DriftCorrection.Helpers
 
         private T GetProperty<T>(DriftCorrectionPropertyId propertyId)
         {
-            // The result is boxed and then cast back to T. If the stored value has a different
+            // GetValue converts the stored value to T; if it has a different
             // runtime type, this throws InvalidCastException.
-            return (T)(object)this.DriftCorrectionControlClient.PropertyBag.GetValue<DriftCorrectionPropertyId, T>(propertyId);
+            return this.DriftCorrectionControlClient.PropertyBag.GetValue<DriftCorrectionPropertyId, T>(propertyId);
         }
 
         private void HandleLocalServerDriftCorrectionPropertyId(DriftCorrectionPropertyId driftCorrectionPropertyId, PropertyObjectChangedEventArgs ea)
