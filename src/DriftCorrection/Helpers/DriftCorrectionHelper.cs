@@ -595,8 +595,8 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DriftCorrection.Helpers
                         Log.WarnFormat("{0} buffer type received at {1}, buffer.Length:{2}", item.ImagingBufferType, this.GetType().FullName, item.Buffer.Length);
                         break;
                     case ImagingBufferType.ImageData:
-                        var buffer = imagingSerializer.PackImageData(dataEventArgs.SourceId, item);
-                        this.DataAcquired?.Invoke(this, buffer);
+                        var inputImageDataEventArgs = imagingSerializer.PackImageData(dataEventArgs.SourceId, item);
+                        this.DataAcquired?.Invoke(this, inputImageDataEventArgs);
                         break;
                     case ImagingBufferType.AcquisitionStarting:
                         this.ImageAcquisitionStarting?.Invoke(this, new SaturnAcquisitionEventArgs(dataEventArgs.SourceId));
