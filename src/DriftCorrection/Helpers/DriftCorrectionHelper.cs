@@ -328,9 +328,9 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DriftCorrection.Helpers
         {
             // FullPath is parsed as a BeamControlPropertyId name. Paths that do not match a member
             // are ignored without a log entry.
-            if (Enum.TryParse(ea.FullPath, out BeamControlPropertyId emissionPropertyId))
+            if (Enum.TryParse(ea.FullPath, out BeamControlPropertyId beamControlPropertyId))
             {
-                this.HandleServerPropertyChanged(emissionPropertyId, ea);
+                this.HandleServerPropertyChanged(beamControlPropertyId, ea);
             }
         }
 
@@ -449,9 +449,9 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DriftCorrection.Helpers
 
         private T GetProperty<T>(DriftCorrectionPropertyId propertyId)
         {
-            // The result is boxed and then cast back to T. If the stored value has a different
+            // GetValue converts the stored value to T; if it has a different
             // runtime type, this throws InvalidCastException.
-            return (T)(object)this.DriftCorrectionControlClient.PropertyBag.GetValue<DriftCorrectionPropertyId, T>(propertyId);
+            return this.DriftCorrectionControlClient.PropertyBag.GetValue<DriftCorrectionPropertyId, T>(propertyId);
         }
 
         private void HandleLocalServerDriftCorrectionPropertyId(DriftCorrectionPropertyId driftCorrectionPropertyId, PropertyObjectChangedEventArgs ea)
@@ -595,8 +595,8 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DriftCorrection.Helpers
                         Log.WarnFormat("{0} buffer type received at {1}, buffer.Length:{2}", item.ImagingBufferType, this.GetType().FullName, item.Buffer.Length);
                         break;
                     case ImagingBufferType.ImageData:
-                        var buffer = imagingSerializer.PackImageData(dataEventArgs.SourceId, item);
-                        this.DataAcquired?.Invoke(this, buffer);
+                        var inputImageDataEventArgs = imagingSerializer.PackImageData(dataEventArgs.SourceId, item);
+                        this.DataAcquired?.Invoke(this, inputImageDataEventArgs);
                         break;
                     case ImagingBufferType.AcquisitionStarting:
                         this.ImageAcquisitionStarting?.Invoke(this, new SaturnAcquisitionEventArgs(dataEventArgs.SourceId));
