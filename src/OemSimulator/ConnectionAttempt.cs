@@ -95,7 +95,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.OemSimulator
             // Start a timeout timer, if we don't successfully connect to the simulator in approximately 3 minutes then 
             // more than likely something went wrong/are an engineer and are not currently running the
             // simulator.
-            this.timeoutTimer.Change(TimeSpan.FromMinutes(3.0d), TimeSpan.FromMilliseconds(-1d));
+            this.timeoutTimer.Change(TimeSpan.FromMinutes(3.0d), Timeout.InfiniteTimeSpan);
 
             // The task is marked long running because it blocks on the semaphore for up to the
             // timeout. It is not given the token, so that it always runs: a token that is already
