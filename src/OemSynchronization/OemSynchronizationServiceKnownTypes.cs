@@ -16,11 +16,10 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.OemSynchronization
         /// </summary>
         public static IEnumerable<Type> GetKnownTypes(ICustomAttributeProvider provider)
         {
-            List<Type> types = new List<Type>
+            return new List<Type>
             {
                 typeof(ScanObjectCollection)
             };
-            return types;
         }
     }
 }
