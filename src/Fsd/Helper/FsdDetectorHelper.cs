@@ -25,7 +25,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Fsd.Helper
         readonly IPropertyBagControlClient fsdControlClient;
         readonly int numberOfInputs;
         private readonly string inputPathPrefix = "Input_";
-        private readonly string mathPathChannel = "MathChannel";
+        private readonly string mathChannelPath = "MathChannel";
         bool receivingPropertyChangedUpdate = false;
         private object receivingPropertyChangedUpdateLockObject = new object();
         private Task serverUpdates = Task.CompletedTask;
@@ -171,7 +171,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Fsd.Helper
                         {
                             HandleFsdInputServer(sender, ea);
                         }
-                        else if (((string)ea.FullPath).StartsWith(mathPathChannel, StringComparison.Ordinal))
+                        else if (((string)ea.FullPath).StartsWith(mathChannelPath, StringComparison.Ordinal))
                         {
                             HandleFsdMathChannelServer(sender, ea);
                         }
@@ -439,7 +439,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Fsd.Helper
 
         private IFsdMathChannel SetupMathChannel()
         {
-            FsdMathChannel mathChannel = new FsdMathChannel(mathPathChannel);
+            FsdMathChannel mathChannel = new FsdMathChannel(mathChannelPath);
             FetchProperties(mathChannel);
             mathChannel.PropertyChanged += HandleFsdMathChannelClientPropertyChanged;
             return mathChannel;
