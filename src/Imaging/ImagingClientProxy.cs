@@ -39,10 +39,10 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Imaging
         protected override void ReceiveData(byte[] packedData, IImagingSerializer serializer)
         {
             // Get some byte data as the result of lock step.
-            var data = serializer.UnpackImageData(packedData, out var lockStepInputIndex, out var lockStepInputId);
+            var data = serializer.UnpackImageData(packedData, out var inputIndex, out var inputPacketId);
 
             // And notify.
-            this.imagingCallback.DataAcquired(lockStepInputIndex, lockStepInputId, data);
+            this.imagingCallback.DataAcquired(inputIndex, inputPacketId, data);
         }
     }
 }
