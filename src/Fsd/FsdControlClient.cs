@@ -84,9 +84,7 @@ public sealed class FsdControlClient : SaturnControlClientBase<IImagingNotify, I
 
     public Uri FetchServerConnectionUri()
     {
-        // These members live on extended contracts, so the cast throws InvalidCastException if the
-        // channel does not implement them.
-        return ((ISaturnAcquisitionControl)Channel).FetchServerConnectionUri();
+        return Channel.FetchServerConnectionUri();
     }
 
     void IImagingDataNotify.DataAcquired(byte sourceId, int packetId, byte[] data)
@@ -109,12 +107,12 @@ public sealed class FsdControlClient : SaturnControlClientBase<IImagingNotify, I
 
     public void InitializeSerializer(byte version)
     {
-        ((ISaturnAcquisitionControl)Channel).InitializeSerializer(version);
+        Channel.InitializeSerializer(version);
     }
 
     public void ListenForPing()
     {
-        ((ISaturnAcquisitionControl)Channel).ListenForPing();
+        Channel.ListenForPing();
     }
 
     #endregion Public Methods
@@ -175,12 +173,12 @@ public sealed class FsdControlClient : SaturnControlClientBase<IImagingNotify, I
 
     internal bool TryPauseAcquisition()
     {
-        return ((ISaturnPausableAcquisitionControl)Channel).TryPauseAcquisition();
+        return Channel.TryPauseAcquisition();
     }
 
     internal bool TryResumeAcquisition()
     {
-        return ((ISaturnPausableAcquisitionControl)Channel).TryResumeAcquisition();
+        return Channel.TryResumeAcquisition();
     }
 
     #endregion Internal Methods

@@ -193,7 +193,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Fsd.Helper
         {
             // Matches the path's first segment with the input's root path, so "Input_10/..." goes
             // to Input_10 and not to Input_1. First() throws if no input matches.
-            IFsdInput fsdInput = this.InputArray.Where(x => ea.FullPath.RootPath == (string)(x as IChildBag).RootPath).First();
+            IFsdInput fsdInput = this.InputArray.Where(x => ea.FullPath.RootPath == (string)x.RootPath).First();
             // If the leaf name is not an FsdPropertyId, TryParse leaves propertyId at its default
             // value. The switch then acts on that default rather than ignoring the event.
             Enum.TryParse(GetPropertyName(ea.FullPath.ChildPath), out FsdPropertyId propertyId);

@@ -126,7 +126,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Fsd.Helper
             var id = AcquisitionPropertyId.RemainingTime;
             // Change paths that do not parse as an AcquisitionPropertyId are ignored. The starting
             // value of id is overwritten by TryParse and is never used.
-            if (Enum.TryParse((string)e.FullPath, out id) && id == AcquisitionPropertyId.AcquisitionStateFlags)
+            if (Enum.TryParse(e.FullPath, out id) && id == AcquisitionPropertyId.AcquisitionStateFlags)
             {
                 // The state arrives as an object and is converted through its string name, so the
                 // text must be a valid AcquisitionStates name; otherwise Enum.Parse throws.
@@ -330,11 +330,8 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Fsd.Helper
         /// <returns>The value.</returns>
         private T GetPropertyValue<T>(PropertyPath rootPath, FsdPropertyId propertyId)
         {
-            // The double cast through object is needed because C# cannot cast a generic T directly
-            // to itself from the bag's return type.
             return
-                (T)
-                (object)fsdControlClient.PropertyBag.GetValue<FsdPropertyId, T>(
+                fsdControlClient.PropertyBag.GetValue<FsdPropertyId, T>(
                     rootPath,
                     propertyId);
         }
