@@ -14,8 +14,6 @@ public static class FsdServiceKnownTypes
     /// </summary>
     public static IEnumerable<Type> GetKnownTypes(ICustomAttributeProvider provider)
     {
-        var knownTypes = new List<Type>();
-
-        return knownTypes;
+        return new List<Type>();
     }
 }

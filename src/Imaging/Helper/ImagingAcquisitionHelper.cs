@@ -49,8 +49,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Imaging.Helper
             get 
             {
                 // Reads from the server property bag on every access. It is not cached.
-                var state = this.imagingControlClient.PropertyBag.GetValue<AcquisitionPropertyId, AcquisitionStates>(AcquisitionPropertyId.State);
-                return state;
+                return this.imagingControlClient.PropertyBag.GetValue<AcquisitionPropertyId, AcquisitionStates>(AcquisitionPropertyId.State);
             }
         }
 

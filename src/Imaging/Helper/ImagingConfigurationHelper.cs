@@ -198,8 +198,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Imaging.Helper
             var eventHandler = ImagingInputPropertyChanged;
             if (null != eventHandler)
             {
-                int inputIndex = GetInputIndex(e.FullPath.RootPath);
-                eventHandler(this, new ImagingInputPropertyChangedEventArgs((byte)inputIndex, propertyId, e.State));
+                eventHandler(this, new ImagingInputPropertyChangedEventArgs(GetInputIndex(e.FullPath.RootPath), propertyId, e.State));
             }
         }
 
