@@ -26,7 +26,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Imaging
             }
 
             // Currently support only version 1
-            if (serializerVersion == 1)
+            if (serializerVersion == ImagingSerializerVersion1.VERSION)
             {
                 serializerInstance = ImagingSerializerVersion1.Instance();
                 return;
