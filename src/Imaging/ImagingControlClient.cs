@@ -120,7 +120,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Imaging
             return Channel.TryResumeAcquisition();
         }
 
-        #region IImaging Notify Members
+        #region IImagingDataNotify Members
 
         /// <summary>
         /// This is the notification sent by the server.
@@ -157,7 +157,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Imaging
         {
             // Only use on server
         }
-        #endregion IImaging Notify Members
+        #endregion IImagingDataNotify Members
 
         /// <summary>
         /// The proxy is disposed before the base client, so the data connection closes before the
