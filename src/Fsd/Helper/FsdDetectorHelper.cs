@@ -25,7 +25,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Fsd.Helper
         readonly IPropertyBagControlClient fsdControlClient;
         readonly int numberOfInputs;
         private readonly string inputPathPrefix = "Input_";
-        private readonly string mathPathChannel = "MathChannel";
+        private readonly string mathChannelPath = "MathChannel";
         bool receivingPropertyChangedUpdate = false;
         private object receivingPropertyChangedUpdateLockObject = new object();
         private Task serverUpdates = Task.CompletedTask;
@@ -171,7 +171,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Fsd.Helper
                         {
                             HandleFsdInputServer(sender, ea);
                         }
-                        else if (((string)ea.FullPath).StartsWith(mathPathChannel, StringComparison.Ordinal))
+                        else if (((string)ea.FullPath).StartsWith(mathChannelPath, StringComparison.Ordinal))
                         {
                             HandleFsdMathChannelServer(sender, ea);
                         }
@@ -193,7 +193,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Fsd.Helper
         {
             // Matches the path's first segment with the input's root path, so "Input_10/..." goes
             // to Input_10 and not to Input_1. First() throws if no input matches.
-            IFsdInput fsdInput = this.InputArray.Where(x => ea.FullPath.RootPath == (string)(x as IChildBag).RootPath).First();
+            IFsdInput fsdInput = this.InputArray.Where(x => ea.FullPath.RootPath == (string)x.RootPath).First();
             // If the leaf name is not an FsdPropertyId, TryParse leaves propertyId at its default
             // value. The switch then acts on that default rather than ignoring the event.
             Enum.TryParse(GetPropertyName(ea.FullPath.ChildPath), out FsdPropertyId propertyId);
@@ -439,7 +439,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Fsd.Helper
 
         private IFsdMathChannel SetupMathChannel()
         {
-            FsdMathChannel mathChannel = new FsdMathChannel(mathPathChannel);
+            FsdMathChannel mathChannel = new FsdMathChannel(mathChannelPath);
             FetchProperties(mathChannel);
             mathChannel.PropertyChanged += HandleFsdMathChannelClientPropertyChanged;
             return mathChannel;
