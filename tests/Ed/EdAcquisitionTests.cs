@@ -88,7 +88,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Tests.Ed
             Assert.True(session.Helper.StartAcquisition(false, false, EdSynchronizationMode.Internal, Setup(0, 1.0, EdPresetTimeMode.None), Setup(1, 1.0, enabled: false)));
             Assert.True(Wait.Until(() => session.Of(0, EdBufferType.BusyTimeUpdate).Any()));
 
-            Assert.True(session.Helper.TryPauseAcqusiition());
+            Assert.True(session.Helper.TryPauseAcquisition());
             Assert.False(session.Client.TryPauseAcquisition());
             Thread.Sleep(150);
             var paused = session.Records.Count;

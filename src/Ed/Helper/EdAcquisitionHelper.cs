@@ -741,7 +741,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed.Helper
         /// <summary>
         /// <see cref="EdControl.TryPauseAcquisition"/>
         /// </summary>
-        public bool TryPauseAcqusiition()
+        public bool TryPauseAcquisition()
         {
             return this.EdControlClient.TryPauseAcquisition();
         }
