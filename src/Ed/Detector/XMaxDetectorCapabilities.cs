@@ -67,10 +67,10 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed.Detector
             capability = GetCapability<CommonData.Saturn.Capabilities.CapabilityRange<Single>>(info,
                                                                                                XMaxDetectorProperties
                                                                                                    .PresetSubstrateVoltage);
-            var presetSubsrateVoltageRange = capability == null
+            var presetSubstrateVoltageRange = capability == null
                                                  ? defaultPresetSubstrateVoltage
                                                  : new Range<Double>(capability.Min, capability.Max);
-            AddPresetCapability(MustangDetInterface.PresetSubstrateVoltage, presetSubsrateVoltageRange);
+            AddPresetCapability(MustangDetInterface.PresetSubstrateVoltage, presetSubstrateVoltageRange);
 
             // Temperature follows the same fallback rule as the voltages, so a detector that
             // reports only some presets still gets a range for every one.
