@@ -99,21 +99,21 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed.DataSerializer
             var memmapId = $"\\Data_{GlobalIdentifier}_{deviceIndex}_{segmentIndex}";
             var mutexId = $"Global\\Sync_{GlobalIdentifier}_{deviceIndex}_{segmentIndex}";
 
-            var memoryMapSecurity = MutexSecurity();
+            var mutexSecurity = MutexSecurity();
 
             bool initializedNew = false;
             // The mutex serialises creation of the map across processes. Whoever creates it owns
             // it from the start, and the others block until it is released.
-            if (!Mutex.TryOpenExisting(mutexId, MutexRights.FullControl, out var flush))
+            if (!Mutex.TryOpenExisting(mutexId, MutexRights.FullControl, out var creationMutex))
             {
-                flush = new Mutex(true, mutexId, out initializedNew, memoryMapSecurity);
+                creationMutex = new Mutex(true, mutexId, out initializedNew, mutexSecurity);
             }
 
             if (!initializedNew)
             {
                 Log.Info($"Waiting on memorymap creation for [{deviceIndex}_{segmentIndex}]");
                 
-                flush.WaitOne();
+                creationMutex.WaitOne();
             }
 
             if (isServer)
@@ -138,7 +138,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed.DataSerializer
                     memmapId = LocalNamespace + memmapId;
                 }
                 
-                var memorymapSecurity = MemoryMappedSecurity();
+                var memoryMapSecurity = MemoryMappedSecurity();
 
                 // DelayAllocatePages reserves the 2 GiB without committing it. Only the pixels
                 // that are written use memory.
@@ -147,14 +147,14 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed.DataSerializer
                     MemoryMapSize, 
                     MemoryMappedFileAccess.ReadWrite,
                     MemoryMappedFileOptions.DelayAllocatePages,
-                    memorymapSecurity,
+                    memoryMapSecurity,
                     HandleInheritability.None
                     );
 
                 view = memoryMap.CreateViewAccessor(0, MemoryMapSize, MemoryMappedFileAccess.ReadWrite);
 
                 // Release only after the view exists, so a waiting process finds a complete map.
-                flush.ReleaseMutex();
+                creationMutex.ReleaseMutex();
 
                 Log.Info($"Opened/Created memorymap for [{deviceIndex}_{segmentIndex}]");
             }
@@ -178,7 +178,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed.DataSerializer
                 finally
                 {
                     // The client owns the mutex as well, whether it created it or waited for it.
-                    flush.ReleaseMutex();
+                    creationMutex.ReleaseMutex();
                 }
 
                 view = memoryMap.CreateViewAccessor(0, MemoryMapSize, MemoryMappedFileAccess.Read);                
@@ -186,7 +186,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed.DataSerializer
                 Log.Info($"Opened memorymap for [{segmentIndex}]");
             }
 
-            flush.Dispose();
+            creationMutex.Dispose();
 
             // The pointer is pinned for the serializer's whole lifetime and released in
             // CloseAndFree.
