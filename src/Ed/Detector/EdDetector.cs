@@ -540,8 +540,8 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed.Detector
             {
                 int id;
                 // NPI-3181 - Strip quotation marks sent by Mustang Device when it's processing a string value.
-                var detectorType = GetValue<string>(EdDetectorProperties.DetectorTypeId)?.Trim(new char[] { '"' });
-                return int.TryParse(detectorType, out id) ? id : 0;
+                var detectorTypeId = GetValue<string>(EdDetectorProperties.DetectorTypeId)?.Trim(new char[] { '"' });
+                return int.TryParse(detectorTypeId, out id) ? id : 0;
             }
             set
             {
