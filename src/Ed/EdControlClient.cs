@@ -242,22 +242,22 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed
         #region Implementation of ISaturnAcquisitionControlClient
 
         /// <summary>
-        /// These calls use interfaces that the control channel is expected to implement. If the
-        /// channel does not implement them, the cast throws InvalidCastException.
+        /// These calls go to the acquisition operations that IEdControl inherits from
+        /// ISaturnAcquisitionControl.
         /// </summary>
         public Uri FetchServerConnectionUri()
         {
-            return ((ISaturnAcquisitionControl)Channel).FetchServerConnectionUri();
+            return Channel.FetchServerConnectionUri();
         }
 
         public void InitializeSerializer(byte version)
         {
-            ((ISaturnAcquisitionControl)Channel).InitializeSerializer(version);
+            Channel.InitializeSerializer(version);
         }
 
         public void ListenForPing()
         {
-            ((ISaturnAcquisitionControl)Channel).ListenForPing();
+            Channel.ListenForPing();
         }
 
         #endregion
@@ -267,12 +267,12 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed
         /// </summary>
         public bool TryPauseAcquisition()
         {
-            return ((ISaturnPausableAcquisitionControl)Channel).TryPauseAcquisition();
+            return Channel.TryPauseAcquisition();
         }
 
         public bool TryResumeAcquisition()
         {
-            return ((ISaturnPausableAcquisitionControl)Channel).TryResumeAcquisition();
+            return Channel.TryResumeAcquisition();
         }
 
         /// <inheritdoc />

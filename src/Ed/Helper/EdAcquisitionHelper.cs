@@ -446,7 +446,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed.Helper
             // The bag's full path is parsed as an AcquisitionPropertyId first. Only when that
             // parse fails is the path compared to the NumberOfSegments name, so one change
             // can never hit both branches.
-            if (Enum.TryParse((string)e.FullPath, out AcquisitionPropertyId acquisitionPropertyId))
+            if (Enum.TryParse(e.FullPath, out AcquisitionPropertyId acquisitionPropertyId))
             {
                 switch (acquisitionPropertyId)
                 {
@@ -460,7 +460,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed.Helper
                         break;
                 }
             }
-            else if (string.Equals((string)e.FullPath, Enum.GetName(typeof(EdPropertyId), EdPropertyId.NumberOfSegments), StringComparison.Ordinal))
+            else if (string.Equals(e.FullPath, Enum.GetName(typeof(EdPropertyId), EdPropertyId.NumberOfSegments), StringComparison.Ordinal))
             {
                 // Number of segments has changed
                 this.numberOfSegments = 0;
