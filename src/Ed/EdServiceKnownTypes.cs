@@ -11,8 +11,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed
         /// </summary>
         public static IEnumerable<Type> GetKnownTypes(ICustomAttributeProvider provider)
         {
-            var types = new List<Type>();
-            return types;
+            return new List<Type>();
         }
     }
 }

@@ -61,12 +61,10 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed.DataSerializer.Versi
                 throw new ArgumentNullException(nameof(writer));
             }
 
-            var packedDataLength = packedData.Length;
-
             var header = new SerializerDataHeader(
                 version: VERSION,
                 bufferType: 0,
-                bufferLength: packedDataLength);
+                bufferLength: packedData.Length);
 
             WriteData(header, writer);
 
