@@ -62,8 +62,8 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed
             // IndexOutOfRangeException during enumeration.
             while (offset < dataOffset + dataLength)
             {
-                if (data[offset] != MagicNumberLow
-                    || data[offset + 1] != MagicNumberHigh)
+                if (data[offset + EventOffsetMagicLow] != MagicNumberLow
+                    || data[offset + EventOffsetMagicHigh] != MagicNumberHigh)
                 {
                     throw new InvalidDataException("Ed data stream does not conform to expected format.");
                 }

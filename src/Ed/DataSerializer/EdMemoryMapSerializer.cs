@@ -56,9 +56,9 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed.DataSerializer
         /// Strobe events sit 2 bytes after spectrum events, inside the same 4-byte slots.
         /// EventsAddress steps by 4 bytes so the two streams never overlap.
         /// </summary>
-        private const byte StrobeDataOffset = HeaderSize + 2;
+        private const byte StrobeDataOffset = HeaderSize + SpectrumEventSize;
 
-        private const int BytesPerPixel = MaxEventsPerPixel * 4 + SpectrumDataOffset;
+        private const int BytesPerPixel = MaxEventsPerPixel * EventsSize + SpectrumDataOffset;
 
         private readonly Dictionary<int, (ushort eventOffset, byte counts)> spectrumEventsLut = new Dictionary<int, (ushort eventOffset, byte counts)>();
         private readonly Dictionary<int, (ushort eventOffset, byte counts)> strobeEventsLut = new Dictionary<int, (ushort eventOffset, byte counts)>();
@@ -466,7 +466,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed.DataSerializer
 
         private static ushort* EventsAddress(byte* baseAddress, int dataOffset, int eventOffset)
         {
-            var pointer = baseAddress + dataOffset + eventOffset * 4;
+            var pointer = baseAddress + dataOffset + eventOffset * EventsSize;
 
             return (ushort*)pointer;
         }

@@ -513,7 +513,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed.Helper
                 // An index of -1 is treated as segment 0, the same as in
                 // CreatePresetTimePropertyPath. Any other negative index passes the range check
                 // and ends up in a path such as "Segment_-2".
-                int currentSegment = segmentSetup.SegmentIndex == -1 ? 0 : segmentSetup.SegmentIndex;
+                int currentSegment = segmentSetup.SegmentIndex == EdSegmentSetup.SEGMENT_ID_NONE ? 0 : segmentSetup.SegmentIndex;
                 // The check runs while the write collection is still being filled. A bad index
                 // throws before SetWriteCollectionAsync, so nothing from this call is written, but
                 // BufferedData has already been set.
@@ -572,7 +572,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed.Helper
         {
             // The -1 to 0 mapping matches SetupAcquisitionAsync, so the path built here points to
             // the same segment the setup writes.
-            segmentIndex = segmentIndex == -1 ? 0 : segmentIndex;
+            segmentIndex = segmentIndex == EdSegmentSetup.SEGMENT_ID_NONE ? 0 : segmentIndex;
 
             var path = new PropertyPath("Segment_" + segmentIndex.ToString());
             return PropertyPath.Create(path, EdPropertyId.PresetTime_s);

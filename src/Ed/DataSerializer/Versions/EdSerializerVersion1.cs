@@ -87,7 +87,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed.DataSerializer.Versi
             var packedData = new byte[PACKED_OFFSET_DATA + data.Length];
 
             var packetId = BitConverter.GetBytes(segmentPacketId);
-            Buffer.BlockCopy(packetId, 0, packedData, 0, packetId.Length);
+            Buffer.BlockCopy(packetId, 0, packedData, PACKED_OFFSET_PACKET_ID, packetId.Length);
 
             // Only one byte is stored, so segment indices are limited to 0 to 255.
             packedData[PACKED_OFFSET_SEGMENT_INDEX] = segmentIndex;
