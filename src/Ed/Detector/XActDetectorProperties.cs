@@ -18,8 +18,8 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed.Detector
         public static readonly PropertyPath BackVoltage = PropertyPath.Create<XActPropertyId>(DetectorProperties, XActPropertyId.BackVoltage);            // /DetectorProperties/BackVoltage
         public static readonly PropertyPath BackVoltageOffset = PropertyPath.Create<XActPropertyId>(DetectorProperties, XActPropertyId.BackVoltageOffset);// /DetectorProperties/BackVoltageOffset
         /// <summary>
-        /// The field name is singular ("BoardTemperature") but its id is plural
-        /// ("BoardTemperatures"). Look it up by the field name, not by the id name.
+        /// The field name is plural ("BoardTemperatures") but its id is singular
+        /// ("BoardTemperature"). Look it up by the field name, not by the id name.
         /// </summary>
         public static readonly PropertyPath BoardTemperatures = PropertyPath.Create<XActPropertyId>(DetectorProperties, XActPropertyId.BoardTemperature);   // /DetectorProperties/BoardTemperatures
         public static readonly PropertyPath ExtendedOperatingModeEnable = PropertyPath.Create<XActPropertyId>(DetectorProperties, XActPropertyId.ExtendedOperatingModeEnable);// /DetectorProperties/ExtendedOperatingModeEnable
