@@ -446,7 +446,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed.Helper
             // The bag's full path is parsed as an AcquisitionPropertyId first. Only when that
             // parse fails is the path compared to the NumberOfSegments name, so one change
             // can never hit both branches.
-            if (Enum.TryParse((string)e.FullPath, out AcquisitionPropertyId acquisitionPropertyId))
+            if (Enum.TryParse(e.FullPath, out AcquisitionPropertyId acquisitionPropertyId))
             {
                 switch (acquisitionPropertyId)
                 {
@@ -460,7 +460,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed.Helper
                         break;
                 }
             }
-            else if (string.Equals((string)e.FullPath, Enum.GetName(typeof(EdPropertyId), EdPropertyId.NumberOfSegments), StringComparison.Ordinal))
+            else if (string.Equals(e.FullPath, Enum.GetName(typeof(EdPropertyId), EdPropertyId.NumberOfSegments), StringComparison.Ordinal))
             {
                 // Number of segments has changed
                 this.numberOfSegments = 0;
@@ -513,7 +513,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed.Helper
                 // An index of -1 is treated as segment 0, the same as in
                 // CreatePresetTimePropertyPath. Any other negative index passes the range check
                 // and ends up in a path such as "Segment_-2".
-                int currentSegment = segmentSetup.SegmentIndex == -1 ? 0 : segmentSetup.SegmentIndex;
+                int currentSegment = segmentSetup.SegmentIndex == EdSegmentSetup.SEGMENT_ID_NONE ? 0 : segmentSetup.SegmentIndex;
                 // The check runs while the write collection is still being filled. A bad index
                 // throws before SetWriteCollectionAsync, so nothing from this call is written, but
                 // BufferedData has already been set.
@@ -572,7 +572,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed.Helper
         {
             // The -1 to 0 mapping matches SetupAcquisitionAsync, so the path built here points to
             // the same segment the setup writes.
-            segmentIndex = segmentIndex == -1 ? 0 : segmentIndex;
+            segmentIndex = segmentIndex == EdSegmentSetup.SEGMENT_ID_NONE ? 0 : segmentIndex;
 
             var path = new PropertyPath("Segment_" + segmentIndex.ToString());
             return PropertyPath.Create(path, EdPropertyId.PresetTime_s);
@@ -741,7 +741,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Ed.Helper
         /// <summary>
         /// <see cref="EdControl.TryPauseAcquisition"/>
         /// </summary>
-        public bool TryPauseAcqusiition()
+        public bool TryPauseAcquisition()
         {
             return this.EdControlClient.TryPauseAcquisition();
         }
