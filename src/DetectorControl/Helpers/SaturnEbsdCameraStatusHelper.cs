@@ -29,7 +29,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DetectorControl.Helpers
             {
                 // Hands each entry this helper's formatter, so its value is read from the bag on
                 // demand instead of being cached.
-                this.properties.Add(new SaturnPropertyAsString(i.DisplayName, (string)i.FullPath, i.Units, GetPropertyValueAsString), i);
+                this.properties.Add(new SaturnPropertyAsString(i.DisplayName, i.FullPath, i.Units, GetPropertyValueAsString), i);
             }
 
             this.detectorControlClient.PropertyBag.PropertyChanged += DetectorControlPropertyBag_PropertyChanged;

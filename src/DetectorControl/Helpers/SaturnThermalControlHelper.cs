@@ -421,36 +421,36 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DetectorControl.Helpers
 				{
 					// Paths are compared as strings without case, so a change reported with
 					// different casing still maps to the same property.
-					if (string.Equals((string)e.FullPath, (string)ExtendedOperatingModeEnablePath, StringComparison.OrdinalIgnoreCase))
+					if (string.Equals(e.FullPath, ExtendedOperatingModeEnablePath, StringComparison.OrdinalIgnoreCase))
 					{
 						// State arrives as an object and is matched by its string form. bool.Parse
 						// and Enum.Parse throw on text that does not match, and Enum.Parse is
 						// case-sensitive here.
 						this.ExtendedOperatingModeEnabled = bool.Parse(e.State.ToString());
 					}
-					else if (string.Equals((string)e.FullPath, (string)OperatingModePath, StringComparison.OrdinalIgnoreCase))
+					else if (string.Equals(e.FullPath, OperatingModePath, StringComparison.OrdinalIgnoreCase))
 					{
 						this.OperationMode = (OperatingMode)Enum.Parse(typeof(OperatingMode), e.State.ToString());
 					}
-					else if (string.Equals((string)e.FullPath, (string)OperatingStatePath, StringComparison.OrdinalIgnoreCase))
+					else if (string.Equals(e.FullPath, OperatingStatePath, StringComparison.OrdinalIgnoreCase))
 					{
 						this.OperationState = (OperatingState)Enum.Parse(typeof(OperatingState), e.State.ToString());
 					}
-					else if (string.Equals((string)e.FullPath, (string)VacuumStatePath, StringComparison.OrdinalIgnoreCase))
+					else if (string.Equals(e.FullPath, VacuumStatePath, StringComparison.OrdinalIgnoreCase))
 					{
 						this.VacuumStatus = (VacuumState)Enum.Parse(typeof(VacuumState), e.State.ToString());
 					}
-					else if (string.Equals((string)e.FullPath, (string)InterlockStatePath, StringComparison.OrdinalIgnoreCase))
+					else if (string.Equals(e.FullPath, InterlockStatePath, StringComparison.OrdinalIgnoreCase))
 					{
 						this.InterlockState = (InterlockState)Enum.Parse(typeof(InterlockState), e.State.ToString());
 					}
-					else if (string.Equals((string)e.FullPath, (string)InterlockStateRestrictionsPath, StringComparison.OrdinalIgnoreCase))
+					else if (string.Equals(e.FullPath, InterlockStateRestrictionsPath, StringComparison.OrdinalIgnoreCase))
 					{
 						// This is a direct cast, not a parse, so a State of any other collection
 						// type throws and the catch below logs it.
 						this.InterlockStateRestrictions = (ReadOnlyCollection<InterlockStateRestrictionInfo>)e.State;
 					}
-					else if (string.Equals((string)e.FullPath, (string)TemperatureProfileModePath, StringComparison.OrdinalIgnoreCase))
+					else if (string.Equals(e.FullPath, TemperatureProfileModePath, StringComparison.OrdinalIgnoreCase))
 					{
 						this.TemperatureProfileMode = (TemperatureProfileMode)Enum.Parse(typeof(TemperatureProfileMode), e.State.ToString());
 					}
