@@ -35,7 +35,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DetectorControl.Helpers
         private readonly IPropertyBag controlClientPropertyBag;
         private readonly Timer positionUpdateTimer;
         private Task updates = Task.CompletedTask;
-        private const int PositionUpdateFrequencyInMs = 250;
+        private const int PositionUpdateIntervalInMs = 250;
 
         private bool proximityStateClear;
         private bool disposed;
@@ -364,7 +364,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DetectorControl.Helpers
             if (movementActivity == MovementActivity.Moving || movementActivity == MovementActivity.Decontaminating ||
                 movementActivity == MovementActivity.Homing || movementActivity == MovementActivity.EnteringService)
             {
-                _ = positionUpdateTimer.Change(PositionUpdateFrequencyInMs, PositionUpdateFrequencyInMs);
+                _ = positionUpdateTimer.Change(PositionUpdateIntervalInMs, PositionUpdateIntervalInMs);
             }
             else
             {

@@ -44,7 +44,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DetectorControl.Helpers
         /// Interval of the position poll while the detector moves, so Angle and Elevation are
         /// re-announced four times a second.
         /// </summary>
-        private const int PositionUpdateFrequencyInMs = 250;
+        private const int PositionUpdateIntervalInMs = 250;
         private bool detectorTiltChanging;
         private bool detectorInsertionChanging;
         private bool proximityStateClear;
@@ -498,7 +498,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DetectorControl.Helpers
                         // Set by tilt movement states as well, so these flags record only whether
                         // a poll is running, not which axis moves.
                         detectorInsertionChanging = true;
-                        positionUpdateTimer.Change(PositionUpdateFrequencyInMs, PositionUpdateFrequencyInMs);
+                        positionUpdateTimer.Change(PositionUpdateIntervalInMs, PositionUpdateIntervalInMs);
                     }
                     break;
 
@@ -507,7 +507,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DetectorControl.Helpers
                     lock (syncLock)
                     {
                         detectorTiltChanging = true;
-                        positionUpdateTimer.Change(PositionUpdateFrequencyInMs, PositionUpdateFrequencyInMs);
+                        positionUpdateTimer.Change(PositionUpdateIntervalInMs, PositionUpdateIntervalInMs);
                     }
                     break;
 
@@ -516,7 +516,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DetectorControl.Helpers
                     {
                         detectorTiltChanging = true;
                         detectorInsertionChanging = true;
-                        positionUpdateTimer.Change(PositionUpdateFrequencyInMs, PositionUpdateFrequencyInMs);
+                        positionUpdateTimer.Change(PositionUpdateIntervalInMs, PositionUpdateIntervalInMs);
                     }
                     break;
 
