@@ -32,9 +32,7 @@ public class FunctionalTestHelper : IDisposable
     {
         // Throws KeyNotFoundException when the component is not in the parsed inventory, so every
         // component-based overload fails the same way for unknown identifiers.
-        var fullPath = new PropertyPath(new PropertyPath("PropertyInventory/" + propertyBagInventoryReferences[componentIdentifier]), propertyPath);
-
-        return fullPath;
+        return new PropertyPath(new PropertyPath("PropertyInventory/" + propertyBagInventoryReferences[componentIdentifier]), propertyPath);
     }
 
     private PropertyPath BuildPropertyPath<TId>(ComponentIdentifier componentIdentifier, TId propertyId)
@@ -200,9 +198,7 @@ public class FunctionalTestHelper : IDisposable
 
         set
         {
-            var oldValue = PropertyBagInventory;
             propertyBagInventory = value;
-            var newValue = PropertyBagInventory;
         }
     }
 
