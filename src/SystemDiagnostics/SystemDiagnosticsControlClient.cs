@@ -24,7 +24,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.SystemDiagnostics
     public class SystemDiagnosticsControlClient :
         SaturnControlClientBase<ISystemDiagnosticsNotify, ISystemDiagnosticsControl>, ISystemDiagnosticsNotify
     {
-        #region Construction and Ininitialization
+        #region Construction and Initialization
 
         #region Constructors
         /// <summary>
@@ -38,7 +38,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.SystemDiagnostics
         }
         #endregion // Constructors
 
-        #endregion // Construction and Ininitialization
+        #endregion // Construction and Initialization
 
         #region Methods
 
