@@ -184,14 +184,14 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DetectorControl.Helpers
 
 		public IReadOnlyCollection<InterlockStateRestrictionInfo> InterlockStateRestrictions
 		{
-			get => this.interlockReasons;
+			get => this.interlockStateRestrictions;
 			private set
 			{
 				// This compares references, not contents, so an equal but new collection from the
 				// bag still raises a notification.
-				if (!ReferenceEquals(this.interlockReasons, value))
+				if (!ReferenceEquals(this.interlockStateRestrictions, value))
 				{
-					this.interlockReasons = value;
+					this.interlockStateRestrictions = value;
 					this.RaisePropertyChanged(nameof(this.InterlockStateRestrictions));
 				}
 			}
@@ -481,7 +481,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DetectorControl.Helpers
 		/// This starts as an empty array instead of null, so the getter never returns null, even on
 		/// detectors without an interlock.
 		/// </summary>
-		private IReadOnlyCollection<InterlockStateRestrictionInfo> interlockReasons = Array.Empty<InterlockStateRestrictionInfo>();
+		private IReadOnlyCollection<InterlockStateRestrictionInfo> interlockStateRestrictions = Array.Empty<InterlockStateRestrictionInfo>();
 		#endregion
 	}
 }
