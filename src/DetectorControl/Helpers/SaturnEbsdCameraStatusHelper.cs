@@ -29,7 +29,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DetectorControl.Helpers
             {
                 // Hands each entry this helper's formatter, so its value is read from the bag on
                 // demand instead of being cached.
-                this.properties.Add(new SaturnPropertyAsString(i.DisplayName, (string)i.FullPath, i.Units, GetPropertyValueAsString), i);
+                this.properties.Add(new SaturnPropertyAsString(i.DisplayName, i.FullPath, i.Units, GetPropertyValueAsString), i);
             }
 
             this.detectorControlClient.PropertyBag.PropertyChanged += DetectorControlPropertyBag_PropertyChanged;
@@ -40,7 +40,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DetectorControl.Helpers
             // Paths that match no key give a default pair with a null Key, so changes to other
             // properties are ignored.
             var pair = this.properties.SingleOrDefault(p => p.Key.FullPath == e.FullPath);
-            pair.Key?.OnProperertyChanged();
+            pair.Key?.OnPropertyChanged();
         }
 
         private void Dispose(bool disposing)

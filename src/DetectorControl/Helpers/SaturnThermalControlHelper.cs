@@ -184,14 +184,14 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DetectorControl.Helpers
 
 		public IReadOnlyCollection<InterlockStateRestrictionInfo> InterlockStateRestrictions
 		{
-			get => this.interlockReasons;
+			get => this.interlockStateRestrictions;
 			private set
 			{
 				// This compares references, not contents, so an equal but new collection from the
 				// bag still raises a notification.
-				if (!ReferenceEquals(this.interlockReasons, value))
+				if (!ReferenceEquals(this.interlockStateRestrictions, value))
 				{
-					this.interlockReasons = value;
+					this.interlockStateRestrictions = value;
 					this.RaisePropertyChanged(nameof(this.InterlockStateRestrictions));
 				}
 			}
@@ -421,36 +421,36 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DetectorControl.Helpers
 				{
 					// Paths are compared as strings without case, so a change reported with
 					// different casing still maps to the same property.
-					if (string.Equals((string)e.FullPath, (string)ExtendedOperatingModeEnablePath, StringComparison.OrdinalIgnoreCase))
+					if (string.Equals(e.FullPath, ExtendedOperatingModeEnablePath, StringComparison.OrdinalIgnoreCase))
 					{
 						// State arrives as an object and is matched by its string form. bool.Parse
 						// and Enum.Parse throw on text that does not match, and Enum.Parse is
 						// case-sensitive here.
 						this.ExtendedOperatingModeEnabled = bool.Parse(e.State.ToString());
 					}
-					else if (string.Equals((string)e.FullPath, (string)OperatingModePath, StringComparison.OrdinalIgnoreCase))
+					else if (string.Equals(e.FullPath, OperatingModePath, StringComparison.OrdinalIgnoreCase))
 					{
 						this.OperationMode = (OperatingMode)Enum.Parse(typeof(OperatingMode), e.State.ToString());
 					}
-					else if (string.Equals((string)e.FullPath, (string)OperatingStatePath, StringComparison.OrdinalIgnoreCase))
+					else if (string.Equals(e.FullPath, OperatingStatePath, StringComparison.OrdinalIgnoreCase))
 					{
 						this.OperationState = (OperatingState)Enum.Parse(typeof(OperatingState), e.State.ToString());
 					}
-					else if (string.Equals((string)e.FullPath, (string)VacuumStatePath, StringComparison.OrdinalIgnoreCase))
+					else if (string.Equals(e.FullPath, VacuumStatePath, StringComparison.OrdinalIgnoreCase))
 					{
 						this.VacuumStatus = (VacuumState)Enum.Parse(typeof(VacuumState), e.State.ToString());
 					}
-					else if (string.Equals((string)e.FullPath, (string)InterlockStatePath, StringComparison.OrdinalIgnoreCase))
+					else if (string.Equals(e.FullPath, InterlockStatePath, StringComparison.OrdinalIgnoreCase))
 					{
 						this.InterlockState = (InterlockState)Enum.Parse(typeof(InterlockState), e.State.ToString());
 					}
-					else if (string.Equals((string)e.FullPath, (string)InterlockStateRestrictionsPath, StringComparison.OrdinalIgnoreCase))
+					else if (string.Equals(e.FullPath, InterlockStateRestrictionsPath, StringComparison.OrdinalIgnoreCase))
 					{
 						// This is a direct cast, not a parse, so a State of any other collection
 						// type throws and the catch below logs it.
 						this.InterlockStateRestrictions = (ReadOnlyCollection<InterlockStateRestrictionInfo>)e.State;
 					}
-					else if (string.Equals((string)e.FullPath, (string)TemperatureProfileModePath, StringComparison.OrdinalIgnoreCase))
+					else if (string.Equals(e.FullPath, TemperatureProfileModePath, StringComparison.OrdinalIgnoreCase))
 					{
 						this.TemperatureProfileMode = (TemperatureProfileMode)Enum.Parse(typeof(TemperatureProfileMode), e.State.ToString());
 					}
@@ -481,7 +481,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DetectorControl.Helpers
 		/// This starts as an empty array instead of null, so the getter never returns null, even on
 		/// detectors without an interlock.
 		/// </summary>
-		private IReadOnlyCollection<InterlockStateRestrictionInfo> interlockReasons = Array.Empty<InterlockStateRestrictionInfo>();
+		private IReadOnlyCollection<InterlockStateRestrictionInfo> interlockStateRestrictions = Array.Empty<InterlockStateRestrictionInfo>();
 		#endregion
 	}
 }
