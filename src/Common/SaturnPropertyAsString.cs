@@ -51,7 +51,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Common
         /// Raises a change notification for Value so that bindings read it again through the
         /// delegate.
         /// </summary>
-        internal void OnProperertyChanged()
+        internal void OnPropertyChanged()
         {
             this.RaisePropertyChanged(nameof(Value));
         }

@@ -40,7 +40,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DetectorControl.Helpers
             // Paths that match no key give a default pair with a null Key, so changes to other
             // properties are ignored.
             var pair = this.properties.SingleOrDefault(p => p.Key.FullPath == e.FullPath);
-            pair.Key?.OnProperertyChanged();
+            pair.Key?.OnPropertyChanged();
         }
 
         private void Dispose(bool disposing)
