@@ -298,7 +298,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Common
 
         #region Public UICommands
 
-        #region IPropertyBagCalbackContractWCF
+        #region IPropertyBagCallbackContractWCF
         void IPropertyBagCallbackContractWCF.PropertyBagEvent(string newEvents)
         {
             this.PropertyBagWCFClient?.PropertyBagEvent(newEvents);
@@ -308,7 +308,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Common
         {
             get { return this.PropertyBagWCFClient; }
         }
-        #endregion IPropertyBagCalbackContractWCF
+        #endregion IPropertyBagCallbackContractWCF
 
         #endregion  //Public UICommands
 

@@ -21,7 +21,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.PropertyBag
     public sealed class PropertyBagControlClient :
         SaturnControlClientBase<IPropertyBagNotify, IPropertyBagControl>, IPropertyBagNotify
     {
-        #region Construction and Ininitialization
+        #region Construction and Initialization
 
         #region Constructors
         /// <summary>
@@ -35,7 +35,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.PropertyBag
         }
         #endregion // Constructors
 
-        #endregion // Construction and Ininitialization
+        #endregion // Construction and Initialization
 
         #region LogAccessor
 
