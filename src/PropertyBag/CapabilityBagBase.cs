@@ -133,7 +133,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.PropertyBag
         /// <inheritdoc />
         public virtual void FetchCapabilities(params T[] capabilitiesOfInterest)
         {
-            FetchCapabilities((PropertyPath)string.Empty, capabilitiesOfInterest);
+            FetchCapabilities(string.Empty, capabilitiesOfInterest);
         }
 
         /// <inheritdoc />
@@ -147,7 +147,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.PropertyBag
                     from id in this.capabilitiesOfInterest
                     where !CapabilitiesCache.ContainsKey(id as Enum)
                     let path = PropertyPath.Create(rootPath, id)
-                    let info = availableCapabilities.Where(i => i.FullPath == path || i.FullPath == (PropertyPath)id.ToString()).FirstOrDefault()
+                    let info = availableCapabilities.Where(i => i.FullPath == path || i.FullPath == id.ToString()).FirstOrDefault()
                     where info != null
                     select new { id, info };
 
