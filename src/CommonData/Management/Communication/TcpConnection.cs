@@ -24,10 +24,10 @@ namespace NORVOLOR.Mustang.Acquisition.CommonData.Management.Communication
 
         public static void WriteClientId(Stream stream, string clientId)
         {
-            var text = Encoding.UTF8.GetBytes(clientId ?? string.Empty);
+            var idBytes = Encoding.UTF8.GetBytes(clientId ?? string.Empty);
             var writer = new BinaryWriter(stream);
-            writer.Write(text.Length);
-            writer.Write(text);
+            writer.Write(idBytes.Length);
+            writer.Write(idBytes);
             writer.Flush();
         }
 
