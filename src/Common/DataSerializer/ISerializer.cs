@@ -19,7 +19,7 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Common.DataSerializer
         /// Writes one header-described block to the writer. ReadData must consume exactly the same
         /// layout and in the same order.
         /// </summary>
-        void WriteData(SerializerDataHeader data, BinaryWriter writer);
+        void WriteData(SerializerDataHeader header, BinaryWriter writer);
 
         /// <summary>
         /// Reads back one block written by WriteData from the current stream position.

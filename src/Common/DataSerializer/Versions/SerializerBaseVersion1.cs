@@ -25,16 +25,16 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.Common.DataSerializer.V
 
         #region ISerializer members
 
-        public void WriteData(SerializerDataHeader data, BinaryWriter writer)
+        public void WriteData(SerializerDataHeader header, BinaryWriter writer)
         {
             // Magic Number
             writer.Write(MAGIC_NUMBER);
 
-            writer.Write(data.Version);
+            writer.Write(header.Version);
             // The sequence id wraps from 255 back to 0; ReadData reads it and throws it away.
             writer.Write(this.sequenceId++);
-            writer.Write(data.MessageType);
-            writer.Write(data.PayloadLength);
+            writer.Write(header.MessageType);
+            writer.Write(header.PayloadLength);
         }
 
         public SerializerDataHeader ReadData(BinaryReader reader)
