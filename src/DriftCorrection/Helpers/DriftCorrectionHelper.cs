@@ -510,9 +510,9 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DriftCorrection.Helpers
 
             set
             {
-                // The compare, the clear, the assignment, the server write and the new helper all
-                // run under syncObject. A server update then cannot interleave with a local change
-                // part way through.
+                // The compare, the clear, the assignment and the server write all run under
+                // syncObject. A server update then cannot interleave with a local change part way
+                // through.
                 lock (this.syncObject)
                 {
                     // The comparison ignores case, so changing only the letter case of a device
@@ -536,11 +536,11 @@ namespace NORVOLOR.Mustang.Acquisition.Interfaces.Saturn.DriftCorrection.Helpers
                     {
                         this.SetProperty(DriftCorrectionPropertyId.ImageDevice, value);
                     }
-
-                    // It reads ImagingDevices afresh, so the helper is built from the device list
-                    // at the time of the call.
-                    this.CreateDriftImageSetupHelper(value, this.ImagingDevices);
                 }
+
+                // Called outside the lock, but it takes syncObject itself. It reads ImagingDevices
+                // afresh, so the helper is built from the device list at the time of the call.
+                this.CreateDriftImageSetupHelper(value, this.ImagingDevices);
 
                 this.RaisePropertyChanged(nameof(this.ImagingDevice));
             }
